@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class StoryDialog : MonoBehaviour {
+	public tk2dTextMesh tm;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class LevelMapLevelInfo : MonoBehaviour
+{
+    public int nextDirection;
+}

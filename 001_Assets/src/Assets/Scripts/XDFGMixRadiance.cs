@@ -1,0 +1,70 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using System;
+
+public class XDFGMixRadiance : XangorDragonFireGenerator{
+	public class FireProperbility{
+		public float probability;
+		public float speed;
+		public XDFireDef def;	
+	}
+	
+	public class XDFGMixRadianceProperty : XangorDragonFireGeneratorProperty{
+		public int fireCount;
+		public float timeInterval;
+		public float cooldown;
+		
+		public float magnitude;
+		public List<FireProperbility> firePD;
+	}
+	
+	XDFGMixRadianceProperty property{
+		get{ return (XDFGMixRadianceProperty)_property; }
+	}
+	
+	public override Type getPropertyType(){
+		return typeof(XDFGMixRadianceProperty);
+	}
+	
+	protected override IEnumerator processAttack(Enemy enemy, Vector3 offset){
+		float magnitude= property.magnitude;
+		int fireCount=property.fireCount;
+		float interval= property.timeInterval/fireCount;
+		
+		List<FireProperbility> firePD = property.firePD; 
+		
+		for(int i = 0;i<fireCount;i++){
+			if(i!=0){
+				yield return new WaitForSeconds(interval);
+			}
+			
+			if(isStopped){
+				yield break;
+			}
+			
+			//roll for speed u and def
+			int fireIndex = -1;
+			float rand= UnityEngine.Random.value;
+			float p= 0;
+			do{
+				fireIndex++;
+				p+=firePD[fireIndex].probability;
+			}while(p<rand);
+			
+			FireProperbility fireP= firePD[fireIndex];
+			float speed = fireP.speed;
+			
+			XangorFire fire = createFire(fireP.def, enemy);
+			Vector3 fromPos = offset;
+			Vector3 toPos= (Vector3)UnityEngine.Random.insideUnitCircle.normalized * magnitude + fromPos; 
+			fire.fly(fromPos, toPos, speed);
+			
+			XangorFireEventPoint point = new XangorFireEventPoint(enemy ,fire.getWeakPointTran(), 0, fire);
+			enemy.SendMessage("onGenerateFire", point);
+		}
+		
+		yield return new WaitForSeconds(property.cooldown);
+		enemy.SendMessage("onGeneratorFinish", this);
+	}
+}

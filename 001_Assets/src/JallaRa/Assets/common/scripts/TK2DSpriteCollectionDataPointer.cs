@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class TK2DSpriteCollectionDataPointer : MonoBehaviour {
+	public tk2dSpriteCollectionData data;
+}

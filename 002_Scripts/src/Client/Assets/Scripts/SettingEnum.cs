@@ -1,0 +1,17 @@
+public enum AppPricing {
+	FreeApp,
+	PayApp
+}
+
+public enum Language {
+	English,
+	Korean,
+}
+
+public enum  Platform{
+	IPhone,
+	IPad,
+	Android,
+	Universal,
+	Kindle,
+}
