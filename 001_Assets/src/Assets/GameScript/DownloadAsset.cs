@@ -171,7 +171,7 @@ public class DownloadAsset : MonoBehaviour{
 			Debug.LogError("Didn't retry as no network available");
 			onFail(FAIL_NO_NETWORK);
 		} else {
-			bool retryable = onTryAgain(errorMessage);
+			bool retryable = onTryAgain != null && onTryAgain(errorMessage);
 			if(retryable)
 				loadBundleInfo();
 			else

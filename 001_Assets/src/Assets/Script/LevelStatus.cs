@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class LevelStatus {
 	public static string[] gradeNames = new string[]{ "S", "A", "B", "C" };
-	public static float[] ratioReq = new float[]{0, 0.8f, 0.6f};
+	public static float[] ratioReq = new float[]{0, 0.6f, 0.8f};
 	public static float[] gradeAwardPortion = new float[]{ 1f, 0.75f, 0.5f, 0.25f };
 	public static string[] gradeSpriteNames = new string[]{ "areamap_ui_4", "areamap_ui_3", "areamap_ui_2", "areamap_ui_1" };
 	public static int getGrade( int duration, int superDuration ) {

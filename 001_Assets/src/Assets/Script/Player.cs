@@ -186,7 +186,7 @@ public class Player {
 			GameAttribute[] attributes = getCharacterSetting().attributes;
 			reduceAttribute(attributes[prevlevel]);
 			addAttribute(attributes[level]);
-			onPlayerLevelChange(this);
+			if( onPlayerLevelChange != null ) onPlayerLevelChange(this);
 		}
 	}
 

@@ -198,7 +198,7 @@ public class SaveLoadScene : MonoBehaviour
                     settingPanelDialog.hideNoButton();
                     break;
                 case "get gp":
-                    StartCoroutine(delayUITapped(settingButton));
+                    StartCoroutine(delayUITapped(tapjoyButton));
                     break;
                 case "test":
                     SharedData.testPlayer();

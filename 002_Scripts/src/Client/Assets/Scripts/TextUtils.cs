@@ -57,6 +57,7 @@ public static class TextUtils {
                 }
                 while (eol > start);
             }
+            if (eol < text.Length) b.Append("\r\n");
         }
         return b.ToString();
     }

@@ -1,0 +1,5 @@
+public class MunerisOfferDelegate : Muneris.OffersListener {
+	public void onOfferCreditsReceived(int credits) {
+		GameDelegate.sharedInstance.receiveTapPoints(credits);
+	}
+}

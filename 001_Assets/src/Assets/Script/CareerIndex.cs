@@ -1,0 +1,7 @@
+[System.Flags]
+public enum CareerIndex {
+	None = 0,
+	Hammer = 1,
+	Magic = 2,
+	Sword = 4
+}

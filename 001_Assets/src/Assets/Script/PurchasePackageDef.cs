@@ -1,0 +1,5 @@
+public class PurchasePackageDef {
+	public int count;
+	public int price;
+	public bool premium;
+}

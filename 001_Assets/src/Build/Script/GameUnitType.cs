@@ -1,0 +1,6 @@
+public enum GameUnitType {
+	Weapon = 0,
+	Armor = 1,
+	Item = 2,
+	None = 3
+}

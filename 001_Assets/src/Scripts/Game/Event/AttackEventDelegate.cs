@@ -1,0 +1,5 @@
+public interface AttackEventDelegate
+{
+	void attackHitEnemy(AttackHitEnemyArg arg);
+	void attackDidntHitEnemy();
+}

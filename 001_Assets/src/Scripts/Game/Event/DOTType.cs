@@ -1,0 +1,4 @@
+public enum DOTType {
+	Flame,
+	Poison
+}

@@ -1,0 +1,4 @@
+public class GameAttributeTypeEntry {
+	public int typeIndex;
+	public float entry;
+}

@@ -1,0 +1,5 @@
+public interface PlayerStatus
+{
+	void onUpdate(float deltaTime);
+	void stop();
+}

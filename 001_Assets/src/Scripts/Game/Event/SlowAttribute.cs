@@ -1,0 +1,4 @@
+public struct SlowAttribute {
+	public float factor;
+	public float duration;
+}
