@@ -25,7 +25,6 @@ public static class Host
 		foreach (var a in new[] { typeof(SharedData).Assembly, typeof(tk2dSprite).Assembly })
 			if (!Driver.gameAssemblies.Contains(a)) Driver.gameAssemblies.Add(a);
 		Driver.Reset(dataDir, debugBuild);
-		typeof(GestureRecognizer).TypeInitializer.Invoke(null, null); // TEMP until Driver.Reset re-inits in dependency order
 		MenuScenes.Register();
 		StageScenes.Register();
 		if (!Driver.scenes.ContainsKey(firstScene)) {

@@ -118,10 +118,10 @@ public static class Driver {
 		Application.loadedLevelName = n;
 		Application.loadedLevel = scenes.Keys.ToList().IndexOf(n);
 		Print("[scene] " + n);
+		foreach (var x in behaviours.ToArray()) if (!x.destroyed && x.awoken && x.go.act) Send(x, "OnLevelWasLoaded", Application.loadedLevel, true);
 		Action b;
 		if (scenes.TryGetValue(n, out b)) Build(b, 1);
 		else Debug.LogWarning("No scene builder for " + n);
-		foreach (var x in behaviours.ToArray()) if (!x.destroyed && x.awoken && x.go.act) Send(x, "OnLevelWasLoaded", Application.loadedLevel, true);
 	}
 
 	// builders: mode 1 defers Awake/OnEnable to the end, mode 2 makes assets that never wake
@@ -140,7 +140,10 @@ public static class Driver {
 	internal static void Wake(List<Component> l) {
 		l = l.Where(c => !c.go.asset).ToList();
 		if (mode == 1) { deferred.AddRange(l); return; }
-		foreach (var c in l) if (c is MonoBehaviour b && !b.destroyed && !b.awoken) { Send(b, "Awake"); b.awoken = true; }
+		foreach (var c in l) if (c is MonoBehaviour b && !b.destroyed && !b.awoken) {
+			if (!b.go.act) { b.pending = true; continue; } // an inactive object wakes when first activated
+			Send(b, "Awake"); b.awoken = true;
+		}
 		foreach (var c in l) if (c is MonoBehaviour b) b.Refresh();
 	}
 

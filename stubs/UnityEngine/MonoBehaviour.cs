@@ -3,8 +3,9 @@ using System.Collections;
 
 namespace UnityEngine {
 public class MonoBehaviour : Behaviour {
-	internal bool awoken, isOn, started;
+	internal bool awoken, isOn, started, pending;
 	internal override void Refresh() {
+		if (pending && go.act && !destroyed) { pending = false; awoken = true; Driver.Send(this, "Awake"); }
 		bool on = awoken && !destroyed && go.act && enabled;
 		if (on == isOn) return;
 		isOn = on;

@@ -99,7 +99,7 @@ public class XangorDragon : StandardEnemy {
 	
 	protected void onFireDismiss(XangorFire sender){
 		fires.Remove(sender);
-		onRemoveEventPoint(new List<EventPoint>{sender.eventPoint});
+		if(onRemoveEventPoint != null) onRemoveEventPoint(new List<EventPoint>{sender.eventPoint});
 	}
 	
 	public void onGeneratorFinish(XangorDragonFireGenerator sender){
