@@ -37,6 +37,7 @@ public static class MenuScenes
 		p["Loading"] = () => Build.Obj("Loading");
 		p["LoadingGear"] = () => { var g = Build.Obj("LoadingGear"); Anim(g, 0.5f, "in"); return g; };
 		p["VFX_UI_itempage_a"] = () => Build.Obj("VFX_UI_itempage_a");
+		p["VFX_Weapon_Hammer_hit"] = () => { var g = Build.Obj("VFX_Weapon_Hammer_hit"); Build.Obj("sparks", g.transform).AddComponent<ParticleEmitter>(); return g; };
 		p["CS_Scrollbar_SellCount"] = () => { var g = Build.Obj("CS_Scrollbar_SellCount"); Build.Text("label", g.transform); return g; };
 	}
 

@@ -79,6 +79,8 @@ public static class Host
 		Vector2 a = new Vector2(n[0], n[1]), b = new Vector2(n[2], n[3]);
 		Touch(a, TouchPhase.Began);
 		for (int i = 1; i <= steps; i++) Touch(Vector2.Lerp(a, b, (float)i / steps), TouchPhase.Moved);
+		b += (b - a).normalized;	// a finger slows down before it lifts (a sword swing ends on that)
+		Touch(b, TouchPhase.Moved);
 		Touch(b, TouchPhase.Ended);
 	}
 

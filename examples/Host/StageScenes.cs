@@ -15,7 +15,7 @@ public static class StageScenes
 		p["StageStartAnimation"] = () => Anim(Build.Obj("StageStartAnimation"), 3);
 		p["StageScriptDialog"] = ScriptDialog;
 		p["EndStagePanel"] = EndPanel;
-		p["AttackWarning"] = () => { var g = Build.Obj("AttackWarning"); g.AddComponent<StandardAttackWarning>().sprites = new[] { Build.Sprite("warning", g.transform) }; return g; };
+		p["AttackWarning"] = () => { var g = Build.Obj("AttackWarning"); g.AddComponent<StandardAttackWarning>().sprites = new[] { Build.Sprite("warning", g.transform) }; g.AddComponent<HitMark>().shown = "attack warning"; return g; };
 		p["XangorFire"] = () => { var g = Build.Obj("XangorFire"); g.AddComponent<XangorFire>().sprite = g.AddComponent<tk2dSprite>(); return g; };
 		p["SilverDragonBodyPart"] = () => {
 			var g = Build.Obj("SilverDragonBodyPart");
@@ -30,7 +30,16 @@ public static class StageScenes
 		};
 		p["EnemyBody"] = () => Anim(Build.Obj("EnemyBody"), .5f, "comeout", "comeout1", "idle", "attack", "wounded", "defense", "die");
 		p["VFX_Block"] = () => { var g = Build.Obj("VFX_Block"); g.AddComponent<DestorySelf>().delay = .5f; return g; };
-		foreach (string n in new[] { "TutorialStageTip", "GardenTutorial_InvHint", "VFX_Hit", "VFX_Weapon_Sword", "VFX_Weapon_Magic" })
+		p["VFX_Hit"] = () => {
+			var g = Build.Obj("VFX_Hit");
+			Build.Obj("hit mark", g.transform).AddComponent<HitMark>();
+			Build.Obj("hit fx", g.transform).AddComponent<AttackFXPlayer>().animationPlayer = Anim(Build.Obj("hit anim", g.transform), .3f);
+			var w = Build.Obj("weapon fx", g.transform).AddComponent<WeaponFXPlayer>();
+			w.animationPlayer = Anim(Build.Obj("weapon anim", g.transform), .3f);
+			w.weapon = Build.Sprite("weapon", w.animationPlayer.transform);
+			return g;
+		};
+		foreach (string n in new[] { "TutorialStageTip", "GardenTutorial_InvHint", "VFX_Weapon_Sword", "VFX_Weapon_Magic" })
 			p[n] = () => Build.Obj(n);
 		foreach (string f in Directory.GetFiles(Driver.resourcesPath, "Level_*.xml"))
 			foreach (Match m in Regex.Matches(File.ReadAllText(f), "<enemyInfoPanelName>(\\w+)<")) {
@@ -38,6 +47,7 @@ public static class StageScenes
 				p[n] = () => {
 					var g = Build.Obj(n);
 					g.AddComponent<EnemyInfoPanel>().okBtn = Btn("ok", g.transform, 0, -1.5f);
+					g.AddComponent<HitMark>().shown = "enemy info " + n;
 					return g;
 				};
 			}
@@ -97,6 +107,7 @@ public static class StageScenes
 		chr.sprites = new List<tk2dSprite> { Build.Sprite("char", chr.transform), Build.Sprite("weapon", chr.transform), Build.Sprite("armor", chr.transform) };
 		var st = (StandardStage)Build.Obj(kind).AddComponent(typeof(Stage).Assembly.GetType(kind));
 		st.gameObject.AddComponent<StageLoader>();
+		st.gameObject.AddComponent<StageWatch>();
 		chr.stage = st;
 		st.ui = ui;
 		st.winBtn = winBtn;
@@ -129,4 +140,63 @@ public static class StageScenes
 		case "SilverDragonStage": var sd = (SilverDragonStage)st; sd.silverDragonPos = boss; sd.board = Build.Obj("board").transform; sd.boardMoveRatio = .1f; break;
 		}
 	}
+}
+
+// The stage screen as a player reads it (nothing draws here): enemies in the holes, their HP, warnings and attacks, the player's bars, statuses, the weapon's state and power meter.
+public class StageWatch : MonoBehaviour
+{
+	Stage st;
+	string last = "", lastSkills = "";
+	System.Reflection.FieldInfo power = typeof(Stage).GetField("weaponStatus", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+	Enemy[] holes = new Enemy[0];
+
+	static void Say(string s) { Driver.Print("[stage] " + s); }
+	string Of(Enemy e) { int i = st.enemies == null ? -1 : st.enemies.IndexOf(e); return e.getName() + (i < 0 ? "" : " in pt" + i); }
+
+	void Awake()
+	{
+		st = GetComponent<Stage>();
+		Enemy.onEnemyHPUpdate += HP; Enemy.onEnemyDead += Dead; Enemy.onEnemyAttacked += Attacked;
+		Player.onPlayerStatusStart += StatusStart; Player.onPlayerStatusStop += StatusStop;
+	}
+
+	void OnDestroy()
+	{
+		Enemy.onEnemyHPUpdate -= HP; Enemy.onEnemyDead -= Dead; Enemy.onEnemyAttacked -= Attacked;
+		Player.onPlayerStatusStart -= StatusStart; Player.onPlayerStatusStop -= StatusStop;
+	}
+
+	void HP(Enemy e, float from, float to) { Say(Of(e) + ": hp " + from + " -> " + to); }
+	void Dead(Enemy e) { Say(Of(e) + " dies"); }
+	void Attacked(Enemy e) { Say(Of(e) + " attacks"); }
+	void StatusStart(Player p, PlayerStatus s) { Say("player " + s.GetType().Name + " starts"); }
+	void StatusStop(Player p, PlayerStatus s) { Say("player " + s.GetType().Name + " stops"); }
+
+	void LateUpdate()
+	{
+		if (st.enemies == null || st.player == null) return;
+		if (holes.Length != st.enemies.Count) holes = new Enemy[st.enemies.Count];
+		for (int i = 0; i < holes.Length; i++) {
+			Enemy e = st.enemies[i];
+			if (e != holes[i] && e != null) Say(e.getName() + " rises in pt" + i + " (hp " + e.hp + ")");
+			holes[i] = e;
+		}
+		Player p = st.player;
+		string now = "player hp " + Mathf.Ceil(p.getCurrentHP()) + "/" + p.maxHP + " armor " + Mathf.Floor(p.getCurrentArmor()) + "/" + p.maxArmor
+			+ (st.attacker != null && st.attacker.gestureRecognizer != null ? ", weapon " + (st.attacker.gestureRecognizer.isEnabled ? "on" : "off") : "")
+			+ (st.attacker is MagicAttacker ? ", power " + Mathf.Floor((float)power.GetValue(st) * 2) / 2 : "");
+		if (now != last) Say(last = now);
+		now = "skills";
+		foreach (Skill k in p.getEquipedSkills())
+			if (k != null) now += " " + k.id + " x" + k.amount + (k.getRemainingCoolDown() > 0 ? " cooling" : " ready");
+		if (now != lastSkills) Say(lastSkills = now);
+	}
+}
+
+// Shows a hit effect emitted by the weapon's hit VFX (StandardAttackerFX sends Emit to its children).
+public class HitMark : MonoBehaviour
+{
+	public string shown;	// printed each time the object shows (a warning mark, an enemy info panel)
+	void OnEnable() { if (shown != null) Driver.Print("[stage] " + shown); }
+	void Emit(AttackHitEnemyArg arg) { Driver.Print("[fx] hit " + arg.enemy.getName() + " for " + arg.netDamage); }
 }

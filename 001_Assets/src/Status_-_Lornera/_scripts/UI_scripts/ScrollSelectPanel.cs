@@ -144,6 +144,7 @@ public class ScrollSelectPanel : MonoBehaviour
         selectedUnit = null;
         tagType = TagType.None;
         selectedUnitType = DisplayUnit.UnitType.None;
+        displayingUnits.Clear();
     }
 
     protected void OnDestroy() {

@@ -1,0 +1,135 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+public class BossTests
+{
+	// the world map's go for a zone (only Garden is open on the debug player's map); Cave, all passed, first plays its zone-clear story
+	static void Map(int zone)
+	{
+		SharedData.selectedZoneIndex = zone;
+		NavigationController.sharedInstance.pushScene(SharedData.getZoneSceneName());
+		Play.Do("wait 1");
+	}
+
+	static void Open(int zone, int level)
+	{
+		Play.Start("WorldMap", true);
+		Enter(zone, level);
+	}
+
+	static void Enter(int zone, int level)
+	{
+		Map(zone);
+		if (zone == 2) {
+			for (int i = 0; i < 16 && Play.Scene != "StoryScene"; i++) Play.Do("wait .5");
+			Play.Do("tap skip; wait 1");
+			Map(zone);
+		}
+		Play.Do("tap level btn " + level + "; wait 1; tap dialog yes button; wait 2");
+		for (int i = 0; i < 8 && !Play.Saw("no object message"); i++) Play.Do("tap message; wait .5");
+		Play.Do("wait 1; tap ok; wait 4");
+	}
+
+	// taps the holes and the given objects until the text is seen
+	static void Fight(string taps, string until, int rounds = 40)
+	{
+		for (int k = 0; k < rounds && !Play.Saw(until); k++) Play.Do(string.Join("; ", Enumerable.Range(0, 9).Select(i => "tap pt" + i)) + "; tap " + taps + "; wait .3");
+		Play.Expect(until);
+	}
+
+	static int[] Damages(string name)
+	{
+		return Play.lines.Where(l => l.StartsWith("[stage] " + name + ": hp ")).Select(l => l.Split(' ')).Select(w => (int)(float.Parse(w[w.Length - 3]) - float.Parse(w[w.Length - 1]))).ToArray();
+	}
+
+	[Fact]
+	public void RockDragonHighlightedPartTakesTheFactorAndTheStageIsWonWhenAllPartsAreDone()
+	{
+		Open(0, 12);
+		Fight("boss pos", "Stone Dragon rises");
+		var parts = Object.FindObjectsOfType(typeof(RockDragonPart)).Cast<RockDragonPart>().ToList();
+		Play.Do("wait .5");
+		var lit = parts.Single(p => p.getHighLighted());
+		Play.Do("wait 1.6");
+		Assert.NotSame(lit, parts.Single(p => p.getHighLighted()));
+		Fight("head; tap wing; tap tail", "Win Stage:0 Level:12");
+		Assert.Contains(306, Damages("Stone Dragon"));
+		Assert.Contains(102, Damages("Stone Dragon"));
+		Play.Expect("Stone Dragon in pt7 dies");
+	}
+
+	[Fact]
+	public void ShadowBossIsCoveredUntilTheWavesEndThenWinsWhenKilled()
+	{
+		Open(2, 9);
+		Fight("boss pos", "Shadow Dragon: hp", 60);
+		int firstBossHit = Play.lines.FindIndex(l => l.StartsWith("[stage] Shadow Dragon: hp"));
+		Assert.True(Play.lines.FindLastIndex(l => l.Contains("rises in pt")) < firstBossHit);
+		Fight("boss pos", "Win Stage:2 Level:9", 60);
+	}
+
+	[Fact]
+	public void SilverDragonWeakPointsHurtItTrapsHurtThePlayerMissesHealItAndTheBoardMoves()
+	{
+		Open(2, 18);
+		var board = GameObject.Find("board").transform;
+		Play.Do("wait 1");
+		Assert.NotEqual(Vector3.zero, board.position);
+		Fight("point 0", "Lord Silver: hp", 30);
+		Assert.Contains(Damages("Lord Silver"), d => d > 0);
+		for (int i = 0; i < 30 && !Damages("Lord Silver").Any(d => d < 0); i++) Play.Do("wait 1");
+		Assert.Contains(Damages("Lord Silver"), d => d < 0);
+	}
+
+	[Fact]
+	public void XangorFiresHurtOnArrivalAndTappedFiresHurtTheDragonUntilItDies()
+	{
+		Open(3, 9);
+		Play.Do("wait 3");
+		Play.Expect("armor 9");
+		Fight("XangorFire(Clone)", "Win Stage:3 Level:9", 80);
+		Assert.True(Damages("King Xangor").Length >= 6);
+	}
+
+	[Fact]
+	public void MathiasFiresSummonsAndChargesAFireBallThenDies()
+	{
+		Open(3, 4);
+		Fight("XangorFire(Clone); tap FloatingEnemy(Clone); tap boss pos", "Win Stage:3 Level:4", 80);
+		Play.Expect("Wisp dies");
+		Play.Expect("enemy name: Fire Ball");
+	}
+
+	[Fact]
+	public void WitchFakesTakeNoDamageAndDieWithTheRealWitch()
+	{
+		Open(1, 19);
+		Fight("boss pos", ": hp 60 -> 0", 10);
+		Play.Do("wait .1");
+		Assert.Single(Play.lines, l => l.Contains("Nyla in pt") && l.Contains(": hp"));
+		Assert.True(Play.lines.Count(l => l.StartsWith("[stage] Nyla in pt") && l.EndsWith(" dies")) >= 2);
+	}
+
+	[Fact]
+	public void DeadlyCountStageIsLostWhenNineEnemiesAreAlive()
+	{
+		Open(0, 6);
+		Play.Do("wait 6");
+		Play.Expect("Lose Stage:0 Level:6");
+	}
+
+	[Fact]
+	public void GardenTutorialShowsTipsAndUnlocksTheSkillAtTheSecondWave()
+	{
+		Play.Start("WorldMap", true);
+		SharedData.currentPlayer.zoneStatusList[0].levelStatusList[0].isPassed = false;
+		Enter(0, 0);
+		var skill = GameObject.Find("skill 0").GetComponent<HTOButton>();
+		Assert.False(skill.enabled);
+		Assert.Equal(2, Object.FindObjectsOfType(typeof(GameObject)).Cast<GameObject>().Count(g => g.name == "TutorialStageTip(Clone)"));
+		for (int i = 0; i < 30 && !skill.enabled; i++) Play.Do("tap pt0; tap pt1; tap pt2; tap pt3; tap pt4; tap pt5; tap pt6; tap pt7; tap pt8; wait .5");
+		Assert.True(skill.enabled);
+	}
+}
