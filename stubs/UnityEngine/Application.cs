@@ -106,7 +106,7 @@ public static class PlayerPrefs {
 	public static void DeleteAll() { d = new Data(); Save(); }
 }
 
-// a real HTTP GET on a background task; each frame starts only once the requests made before it are done
+// a real HTTP GET on a background task; a frame at a time, the oldest request is awaited and done
 public class WWW {
 	static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 	internal static readonly List<WWW> pending = new List<WWW>();
@@ -130,14 +130,14 @@ public class WWW {
 				}
 				if (err == null && cacheFile != null) { Directory.CreateDirectory(Caching.Dir); File.WriteAllBytes(cacheFile, data); }
 			} catch (Exception e) { err = e.Message; }
-			done = true;
 		});
 		lock (pending) pending.Add(this);
 	}
 	internal static void Settle() {
-		WWW[] a;
-		lock (pending) { a = pending.ToArray(); pending.Clear(); }
-		foreach (var w in a) try { w.task.Wait(); } catch { }
+		WWW w; // one download arrives a frame, oldest first
+		lock (pending) { if (pending.Count == 0) return; w = pending[0]; pending.RemoveAt(0); }
+		try { w.task.Wait(); } catch { }
+		w.done = true;
 	}
 	public static WWW LoadFromCacheOrDownload(string url, int version) {
 		var f = Caching.FileOf(url, version);

@@ -42,7 +42,12 @@ public class BootTests
 			Play.Do("wait 1");
 			Play.Expect("[text] message: Download 2 file(s) with 0 MB");
 			Assert.Equal("StartScene", Play.Scene);
-			Play.Do("tap dialog yes button; wait 2");
+			Transform bar = GameObject.Find("loading bar").transform;
+			var seen = new System.Collections.Generic.List<float>();
+			Play.Do("tap dialog yes button");
+			for (int i = 0; i < 90 && Play.Scene == "StartScene"; i++) { seen.Add(bar.localScale.x); Driver.Frame(); }
+			Assert.Contains(0.5f, seen);
+			Play.Do("wait 2");
 			Assert.Equal("SaveLoadScene", Play.Scene);
 
 			Play.Start("StartScene", false, data);
