@@ -10,8 +10,8 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
 namespace UnityEngine {
-public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
-public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
+public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork = 2 }
 
 public static class Application {
 	public static string loadedLevelName { get; internal set; } = "";
@@ -41,7 +41,6 @@ public static class SystemInfo {
 
 public class TextAsset : Object {
 	public string text { get; internal set; } = "";
-	public byte[] bytes { get; internal set; } = new byte[0];
 }
 
 public static class Resources {
@@ -57,7 +56,7 @@ public static class Resources {
 				var p = Path.Combine(Driver.resourcesPath, path + e);
 				if (!File.Exists(p)) continue;
 				var b = File.ReadAllBytes(p);
-				o = new TextAsset { name = Path.GetFileName(path), bytes = b, text = Encoding.UTF8.GetString(b).TrimStart('\uFEFF') };
+				o = new TextAsset { name = Path.GetFileName(path), text = Encoding.UTF8.GetString(b).TrimStart('\uFEFF') };
 				break;
 			}
 			if (o != null) cache[path] = o;
@@ -93,12 +92,9 @@ public static class PlayerPrefs {
 	public static void Save() { Directory.CreateDirectory(Application.persistentDataPath); System.IO.File.WriteAllText(File, JsonSerializer.Serialize(D)); }
 	static void Del(string k) { D.i.Remove(k); D.f.Remove(k); D.s.Remove(k); }
 	public static void SetInt(string key, int value) { Del(key); D.i[key] = value; Save(); }
-	public static void SetFloat(string key, float value) { Del(key); D.f[key] = value; Save(); }
 	public static void SetString(string key, string value) { Del(key); D.s[key] = value; Save(); }
 	public static int GetInt(string key) { return GetInt(key, 0); }
 	public static int GetInt(string key, int defaultValue) { int v; return D.i.TryGetValue(key, out v) ? v : defaultValue; }
-	public static float GetFloat(string key) { return GetFloat(key, 0); }
-	public static float GetFloat(string key, float defaultValue) { float v; return D.f.TryGetValue(key, out v) ? v : defaultValue; }
 	public static string GetString(string key) { return GetString(key, ""); }
 	public static string GetString(string key, string defaultValue) { string v; return D.s.TryGetValue(key, out v) ? v : defaultValue; }
 	public static bool HasKey(string key) { return D.i.ContainsKey(key) || D.f.ContainsKey(key) || D.s.ContainsKey(key); }
@@ -144,7 +140,6 @@ public class WWW {
 		return File.Exists(f) ? new WWW(url, File.ReadAllBytes(f)) : new WWW(url, f);
 	}
 	public bool isDone { get { return done; } }
-	public float progress { get { return done ? 1 : 0; } }
 	public string error { get { return done ? err : null; } }
 	public byte[] bytes { get { return done && data != null ? data : new byte[0]; } }
 	public string text { get { return Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF'); } }
@@ -187,13 +182,10 @@ public class AssetBundle : Object {
 				break;
 			case "TextAsset": o = new TextAsset { name = name }; break;
 			case "AudioClip": o = new AudioClip { name = name }; break;
-			case "Texture2D": o = new Texture2D(1, 1) { name = name }; break;
-			case "Material": o = new Material { name = name }; break;
 			default: o = new Object { name = name }; break;
 		}
 		return made[name] = o;
 	}
-	public Object Load(string name, Type type) { var o = Load(name); return type.IsInstanceOfType(o) ? o : null; }
 	public Object[] LoadAll() { return entries.Select(e => Load(e.n)).ToArray(); }
 	public void Unload(bool unloadAllLoadedObjects) {
 		if (unloadAllLoadedObjects) foreach (var o in made.Values) if (!(o is GameObject g && Driver.prefabs.ContainsKey(g.name))) o.destroyed = true;

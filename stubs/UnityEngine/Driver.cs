@@ -32,12 +32,11 @@ public static class Driver {
 	static readonly List<Object> doomed = new List<Object>();
 	static readonly List<(double t, Object o)> timed = new List<(double, Object)>();
 	static readonly List<UnityEngine.Touch> queued = new List<UnityEngine.Touch>();
-	static readonly Dictionary<int, Vector2> lastPos = new Dictionary<int, Vector2>();
 
 	public static void Reset(string persistentDataPath, bool debugBuild) {
 		foreach (var g in objects) { g.destroyed = true; foreach (var c in g.comps) c.destroyed = true; }
 		objects.Clear(); behaviours.Clear(); anims.Clear(); cos.Clear(); doomed.Clear(); timed.Clear(); deferred.Clear();
-		queued.Clear(); lastPos.Clear(); errors.Clear();
+		queued.Clear(); errors.Clear();
 		mode = 0; frameCount = 0; level = null; click = null; inputString = null;
 		Resources.cache.Clear(); WWW.pending.Clear();
 		Time.Reset(); Input.Reset(); GUI.Reset(); Random.seed = 0; TouchScreenKeyboard.cur = null;
@@ -64,10 +63,7 @@ public static class Driver {
 	public static void Wait(float seconds) { for (int n = (int)Math.Ceiling(seconds / frameTime - 1e-3); n > 0; n--) Frame(); }
 
 	public static void Touch(int fingerId, Vector2 screenPos, TouchPhase phase) {
-		Vector2 last;
-		var d = lastPos.TryGetValue(fingerId, out last) && phase != TouchPhase.Began ? screenPos - last : Vector2.zero;
-		lastPos[fingerId] = screenPos;
-		queued.Add(new UnityEngine.Touch { fingerId = fingerId, position = screenPos, deltaPosition = d, phase = phase, tapCount = 1, deltaTime = frameTime });
+		queued.Add(new UnityEngine.Touch { fingerId = fingerId, position = screenPos, phase = phase });
 	}
 
 	public static void Frame() {

@@ -8,7 +8,6 @@ public static class Time {
 	public static float deltaTime { get; private set; }
 	public static float timeScale { get; set; } = 1;
 	public static float realtimeSinceStartup { get { return (float)rt; } }
-	public static int frameCount { get { return Driver.frameCount; } }
 	internal static void Advance(float ft) { deltaTime = ft * timeScale; t += deltaTime; rt += ft; }
 	internal static void Reset() { t = rt = 0; deltaTime = 0; timeScale = 1; }
 }
@@ -18,49 +17,39 @@ public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 public struct Touch {
 	public int fingerId { get; internal set; }
 	public Vector2 position { get; internal set; }
-	public Vector2 deltaPosition { get; internal set; }
-	public float deltaTime { get; internal set; }
-	public int tapCount { get; internal set; }
 	public TouchPhase phase { get; internal set; }
 }
 
 public static class Input {
 	static Touch[] cur = new Touch[0];
-	static bool held, down, up;
+	static bool held;
 	static Vector3 mouse;
 	public static Touch[] touches { get { return (Touch[])cur.Clone(); } }
-	public static int touchCount { get { return cur.Length; } }
-	public static Touch GetTouch(int index) { return cur[index]; }
 	public static Vector3 mousePosition { get { return mouse; } }
 	public static bool GetMouseButton(int button) { return button == 0 && held; }
-	public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
-	public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
 	public static string inputString { get; internal set; } = "";
 	internal static void Begin(List<Touch> q) {
-		down = up = false;
 		cur = q.ToArray();
 		foreach (var t in cur) {
 			if (t.fingerId != 0) continue;
 			mouse = t.position;
-			if (t.phase == TouchPhase.Began) down = held = true;
-			else if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) { up = true; held = false; }
+			if (t.phase == TouchPhase.Began) held = true;
+			else if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) held = false;
 		}
 	}
-	internal static void Reset() { cur = new Touch[0]; held = down = up = false; mouse = Vector3.zero; inputString = ""; }
+	internal static void Reset() { cur = new Touch[0]; held = false; mouse = Vector3.zero; inputString = ""; }
 }
 
-public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
+public enum ScreenOrientation {}
 
 public static class Screen {
 	public static int width { get { return 960; } }
 	public static int height { get { return 640; } }
-	public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 }
 
 public class Camera : Behaviour {
 	public bool orthographic = true;
-	public float orthographicSize = 3.2f, fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000, depth;
-	public Color backgroundColor;
+	public float orthographicSize = 3.2f, fieldOfView = 60;
 	public static Camera main {
 		get {
 			Camera first = null;
@@ -88,13 +77,12 @@ public class TouchScreenKeyboard {
 	internal static TouchScreenKeyboard cur;
 	public string text;
 	public bool active = true;
-	public bool done { get; private set; }
 	public static TouchScreenKeyboard Open(string text) { return cur = new TouchScreenKeyboard { text = text ?? "" }; }
 	internal static void Feed(string s) {
 		var k = cur;
 		if (k == null || !k.active || string.IsNullOrEmpty(s)) return;
 		foreach (var c in s) {
-			if (c == '\n') { k.done = true; k.active = false; cur = null; return; }
+			if (c == '\n') { k.active = false; cur = null; return; }
 			if (c == '\b') { if (k.text.Length > 0) k.text = k.text.Substring(0, k.text.Length - 1); }
 			else k.text += c;
 		}

@@ -7,9 +7,6 @@ public struct Vector2 {
 	public float x, y;
 	public Vector2(float x, float y) { this.x = x; this.y = y; }
 	public static Vector2 zero { get { return new Vector2(0, 0); } }
-	public static Vector2 one { get { return new Vector2(1, 1); } }
-	public static Vector2 up { get { return new Vector2(0, 1); } }
-	public static Vector2 right { get { return new Vector2(1, 0); } }
 	public float sqrMagnitude { get { return x * x + y * y; } }
 	public float magnitude { get { return (float)Math.Sqrt(sqrMagnitude); } }
 	public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
@@ -18,7 +15,6 @@ public struct Vector2 {
 	public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 	public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 	public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-	public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
 	public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
 	public static Vector2 operator *(float d, Vector2 a) { return a * d; }
 	public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
@@ -34,15 +30,9 @@ public struct Vector2 {
 public struct Vector3 {
 	public float x, y, z;
 	public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-	public Vector3(float x, float y) : this(x, y, 0) {}
-	public float this[int i] {
-		get { return i == 0 ? x : i == 1 ? y : z; }
-		set { if (i == 0) x = value; else if (i == 1) y = value; else z = value; }
-	}
 	public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
 	public static Vector3 one { get { return new Vector3(1, 1, 1); } }
 	public static Vector3 up { get { return new Vector3(0, 1, 0); } }
-	public static Vector3 down { get { return new Vector3(0, -1, 0); } }
 	public static Vector3 left { get { return new Vector3(-1, 0, 0); } }
 	public static Vector3 right { get { return new Vector3(1, 0, 0); } }
 	public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
@@ -50,7 +40,6 @@ public struct Vector3 {
 	public float sqrMagnitude { get { return x * x + y * y + z * z; } }
 	public float magnitude { get { return (float)Math.Sqrt(sqrMagnitude); } }
 	public Vector3 normalized { get { return Normalize(this); } }
-	public void Normalize() { this = Normalize(this); }
 	public static Vector3 Normalize(Vector3 v) { float m = v.magnitude; return m > 1e-5f ? v / m : zero; }
 	public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 	public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
@@ -58,7 +47,6 @@ public struct Vector3 {
 	public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 	public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 	public static float Angle(Vector3 a, Vector3 b) { return (float)Math.Acos(Mathf.Clamp(Dot(a.normalized, b.normalized), -1, 1)) * Mathf.Rad2Deg; }
-	public static Vector3 MoveTowards(Vector3 a, Vector3 b, float d) { var v = b - a; float m = v.magnitude; return m <= d || m == 0 ? b : a + v / m * d; }
 	public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 	public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
 	public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
@@ -82,17 +70,7 @@ public struct Quaternion {
 	}
 	// Unity's order: z, then x, then y
 	public static Quaternion Euler(float x, float y, float z) { return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward); }
-	public static Quaternion Euler(Vector3 e) { return Euler(e.x, e.y, e.z); }
 	public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
-	public Vector3 eulerAngles {
-		get {
-			double sx = Math.Clamp(2 * (w * x - y * z), -1, 1);
-			double ex = Math.Asin(sx), ey = Math.Atan2(2 * (x * z + w * y), 1 - 2 * (x * x + y * y)), ez = Math.Atan2(2 * (x * y + w * z), 1 - 2 * (x * x + z * z));
-			return new Vector3(Deg(ex), Deg(ey), Deg(ez));
-		}
-		set { this = Euler(value); }
-	}
-	static float Deg(double r) { return Mathf.Repeat((float)(r * 180 / Math.PI), 360); }
 	public static Quaternion operator *(Quaternion a, Quaternion b) {
 		return new Quaternion(a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y, a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
 			a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x, a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
@@ -102,10 +80,6 @@ public struct Quaternion {
 		var t = 2 * Vector3.Cross(u, v);
 		return v + q.w * t + Vector3.Cross(u, t);
 	}
-	public static bool operator ==(Quaternion a, Quaternion b) { return Math.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w) > 0.999999f; }
-	public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
-	public override bool Equals(object o) { return o is Quaternion q && x == q.x && y == q.y && z == q.z && w == q.w; }
-	public override int GetHashCode() { return HashCode.Combine(x, y, z, w); }
 	public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
 }
 
@@ -114,50 +88,32 @@ public struct Color {
 	public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 	public Color(float r, float g, float b) : this(r, g, b, 1) {}
 	public static Color white { get { return new Color(1, 1, 1); } }
-	public static Color black { get { return new Color(0, 0, 0); } }
 	public static Color red { get { return new Color(1, 0, 0); } }
 	public static Color green { get { return new Color(0, 1, 0); } }
-	public static Color blue { get { return new Color(0, 0, 1); } }
-	public static Color yellow { get { return new Color(1, 0.92f, 0.016f); } }
 	public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f); } }
-	public static Color grey { get { return gray; } }
 	public static Color clear { get { return new Color(0, 0, 0, 0); } }
 	public static Color Lerp(Color x, Color y, float t) { t = Mathf.Clamp01(t); return x + (y - x) * t; }
 	public static Color operator +(Color x, Color y) { return new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a); }
 	public static Color operator -(Color x, Color y) { return new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a); }
-	public static Color operator *(Color x, Color y) { return new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a); }
 	public static Color operator *(Color x, float d) { return new Color(x.r * d, x.g * d, x.b * d, x.a * d); }
-	public static Color operator *(float d, Color x) { return x * d; }
-	public static Color operator /(Color x, float d) { return new Color(x.r / d, x.g / d, x.b / d, x.a / d); }
-	public static bool operator ==(Color x, Color y) { return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a; }
-	public static bool operator !=(Color x, Color y) { return !(x == y); }
-	public override bool Equals(object o) { return o is Color c && this == c; }
-	public override int GetHashCode() { return HashCode.Combine(r, g, b, a); }
 	public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
 }
 
 public struct Rect {
 	public float x, y, width, height;
 	public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-	public float xMin { get { return x; } set { width += x - value; x = value; } }
-	public float yMin { get { return y; } set { height += y - value; y = value; } }
-	public float xMax { get { return x + width; } set { width = value - x; } }
-	public float yMax { get { return y + height; } set { height = value - y; } }
-	public Vector2 center { get { return new Vector2(x + width / 2, y + height / 2); } }
+	public float xMin { get { return x; } }
+	public float yMin { get { return y; } }
+	public float xMax { get { return x + width; } }
+	public float yMax { get { return y + height; } }
 	public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
 	public bool Contains(Vector3 p) { return Contains((Vector2)p); }
-	public static bool operator ==(Rect a, Rect b) { return a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height; }
-	public static bool operator !=(Rect a, Rect b) { return !(a == b); }
-	public override bool Equals(object o) { return o is Rect r && this == r; }
-	public override int GetHashCode() { return HashCode.Combine(x, y, width, height); }
 	public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height); }
 }
 
 public static class Mathf {
-	public const float PI = (float)Math.PI, Infinity = float.PositiveInfinity, NegativeInfinity = float.NegativeInfinity;
-	public const float Deg2Rad = PI / 180f, Rad2Deg = 180f / PI, Epsilon = float.Epsilon;
-	public static float Abs(float f) { return Math.Abs(f); }
-	public static int Abs(int i) { return Math.Abs(i); }
+	public const float PI = (float)Math.PI, Infinity = float.PositiveInfinity;
+	public const float Deg2Rad = PI / 180f, Rad2Deg = 180f / PI;
 	public static float Min(float a, float b) { return a < b ? a : b; }
 	public static int Min(int a, int b) { return a < b ? a : b; }
 	public static float Max(float a, float b) { return a > b ? a : b; }
@@ -166,29 +122,16 @@ public static class Mathf {
 	public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
 	public static float Clamp01(float v) { return Clamp(v, 0, 1); }
 	public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-	public static float InverseLerp(float a, float b, float v) { return a == b ? 0 : Clamp01((v - a) / (b - a)); }
-	public static float MoveTowards(float c, float t, float d) { return Math.Abs(t - c) <= d ? t : c + Math.Sign(t - c) * d; }
 	public static float Floor(float f) { return (float)Math.Floor(f); }
 	public static float Ceil(float f) { return (float)Math.Ceiling(f); }
-	public static float Round(float f) { return (float)Math.Round(f); }
-	public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 	public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 	public static int RoundToInt(float f) { return (int)Math.Round(f); }
 	public static float Sin(float f) { return (float)Math.Sin(f); }
-	public static float Cos(float f) { return (float)Math.Cos(f); }
 	public static float Tan(float f) { return (float)Math.Tan(f); }
 	public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
-	public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
-	public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-	public static float Sign(float f) { return f >= 0 ? 1 : -1; }
-	public static bool Approximately(float a, float b) { return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), 1e-6f); }
 	public static float Repeat(float t, float length) { return t - Floor(t / length) * length; }
-	public static float PingPong(float t, float length) { t = Repeat(t, length * 2); return length - Math.Abs(t - length); }
 	public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime) {
 		return SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
-	}
-	public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed) {
-		return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
 	}
 	public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime) {
 		if (deltaTime <= 0) return current;

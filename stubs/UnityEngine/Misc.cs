@@ -5,47 +5,40 @@ using System.Linq;
 
 namespace UnityEngine {
 public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
 
 [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute {}
-[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute {}
 [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string name) {} }
 
 public class AudioClip : Object { public float length; }
 
 public class AudioSource : Behaviour {
 	public AudioClip clip;
-	public bool loop, mute, playOnAwake = true;
-	public float volume = 1, pitch = 1;
+	public bool loop, playOnAwake = true;
+	public float pitch = 1;
 	double start = -1;
 	public bool isPlaying { get { return start >= 0 && (loop || Time.t - start < (clip == null ? 0 : clip.length)); } }
 	public void Play() { start = Time.t; }
 	public void Stop() { start = -1; }
 	public void PlayOneShot(AudioClip clip) {}
-	public void PlayOneShot(AudioClip clip, float volumeScale) {}
 }
 
 public class AnimationClip : Object {
 	public float length;
-	public WrapMode wrapMode;
 }
 
 public class AnimationState {
-	public string name;
 	public AnimationClip clip;
-	public float time, speed = 1, weight = 1;
+	public float time, speed = 1;
 	public int layer;
 	public bool enabled;
 	public WrapMode wrapMode;
 	public float length { get { return clip.length; } }
-	public float normalizedTime { get { return length > 0 ? time / length : 0; } set { time = value * length; } }
 }
 
 // time-based: a Once state stops after its clip's length (at its speed)
 public class Animation : Behaviour {
 	public AnimationClip clip;
-	public bool playAutomatically = true;
-	public WrapMode wrapMode;
 	[SerializeField] List<AnimationClip> clips = new List<AnimationClip>();
 	Dictionary<string, AnimationState> st;
 	Dictionary<string, AnimationState> S {
@@ -55,16 +48,14 @@ public class Animation : Behaviour {
 			return st;
 		}
 	}
-	void Add(AnimationClip c) { st[c.name] = new AnimationState { name = c.name, clip = c, wrapMode = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode }; }
+	void Add(AnimationClip c) { st[c.name] = new AnimationState { clip = c }; }
 	public AnimationState this[string name] { get { AnimationState s; return name != null && S.TryGetValue(name, out s) ? s : null; } }
 	public void AddClip(AnimationClip c, string newName) {
 		if (c.name != newName) { c = (AnimationClip)c.Copy(); c.name = newName; }
 		clips.Add(c);
 		if (st != null) Add(c);
 	}
-	public int GetClipCount() { return S.Count; }
 	public bool isPlaying { get { return S.Values.Any(s => s.enabled); } }
-	public bool IsPlaying(string name) { var s = this[name]; return s != null && s.enabled; }
 	public bool Play() { return clip != null && Play(clip.name); }
 	public bool Play(string name) {
 		var s = this[name];
@@ -74,7 +65,6 @@ public class Animation : Behaviour {
 		return true;
 	}
 	public void Stop() { foreach (var s in S.Values) { s.enabled = false; s.time = 0; } }
-	public void Stop(string name) { var s = this[name]; if (s != null) { s.enabled = false; s.time = 0; } }
 	internal void Tick(float dt) {
 		if (st == null) return;
 		foreach (var s in st.Values) {
@@ -86,25 +76,16 @@ public class Animation : Behaviour {
 }
 
 public class ParticleEmitter : Component {
-	public bool enabled = true, emit = true;
+	public bool emit = true;
 	public void Emit() {}
-	public void Emit(int count) {}
-	public void ClearParticles() {}
 }
 
-public class Texture : Object { public int width, height; }
-public class Texture2D : Texture { public Texture2D(int width, int height) { this.width = width; this.height = height; } }
+public class Texture2D : Object {}
 
 public class Material : Object {
-	public Color color = Color.white;
-	public Texture mainTexture;
 }
 
 public class Renderer : Component {
-	public bool enabled = true;
-	[SerializeField] Material mat;
-	public Material material { get { return mat ?? (mat = new Material()); } set { mat = value; } }
-	public Material sharedMaterial { get { return material; } set { mat = value; } }
 }
 public class MeshRenderer : Renderer {}
 
@@ -115,7 +96,6 @@ public static class GUI {
 	internal static bool Press(string s) { if (s == null || Driver.click != s) return false; Driver.click = null; return true; }
 	internal static void End() { var t = prev; prev = now; now = t; now.Clear(); }
 	internal static void Reset() { prev.Clear(); now.Clear(); }
-	public static void Label(Rect position, string text) { Show(text); }
 	public static bool Button(Rect position, string text) { return Press(text); }
 }
 
@@ -127,7 +107,6 @@ public static class GUILayout {
 }
 
 public static class Gizmos {
-	public static Color color { get; set; }
 	public static void DrawWireCube(Vector3 center, Vector3 size) {}
 	public static void DrawWireSphere(Vector3 center, float radius) {}
 }

@@ -19,14 +19,12 @@ public class MonoBehaviour : Behaviour {
 		return Driver.StartCo(this, e, methodName);
 	}
 	public void StopCoroutine(string methodName) { foreach (var c in Driver.cos) if (c.owner == (object)this && c.name == methodName) c.done = true; }
-	public void StopAllCoroutines() { foreach (var c in Driver.cos) if (c.owner == (object)this) c.done = true; }
 	public static void print(object message) { Debug.Log(message); }
 }
 
-public class YieldInstruction {}
-public sealed class WaitForSeconds : YieldInstruction { internal float s; public WaitForSeconds(float seconds) { s = seconds; } }
-public sealed class WaitForFixedUpdate : YieldInstruction {}
-public sealed class Coroutine : YieldInstruction {
+public sealed class WaitForSeconds { internal float s; public WaitForSeconds(float seconds) { s = seconds; } }
+public sealed class WaitForFixedUpdate {}
+public sealed class Coroutine {
 	internal IEnumerator e;
 	internal MonoBehaviour owner;
 	internal string name;

@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine {
-public enum Space { World, Self }
 
 public class Object {
 	string _name;
@@ -19,13 +18,10 @@ public class Object {
 	static bool Dead(Object o) { return (object)o == null || o.destroyed; }
 	public static bool operator ==(Object a, Object b) { bool x = Dead(a), y = Dead(b); return x || y ? x && y : ReferenceEquals(a, b); }
 	public static bool operator !=(Object a, Object b) { return !(a == b); }
-	public static implicit operator bool(Object o) { return !Dead(o); }
 	internal Object Copy() { var o = (Object)MemberwiseClone(); o.destroyed = false; return o; }
 
 	public static Object Instantiate(Object o) { return Cloner.Clone(o, null, null); }
-	public static Object Instantiate(Object o, Vector3 position, Quaternion rotation) { return Cloner.Clone(o, position, rotation); }
 	public static void Destroy(Object o) { Driver.Destroy(o, 0); }
-	public static void Destroy(Object o, float t) { Driver.Destroy(o, t); }
 	public static void DestroyImmediate(Object o) { Driver.DestroyNow(o); }
 	public static Object[] FindObjectsOfType(Type type) {
 		return Driver.objects.Where(g => !g.destroyed && g.act).SelectMany(g => new Object[] { g }.Concat(g.comps)).Where(type.IsInstanceOfType).ToArray();
@@ -39,7 +35,6 @@ public sealed class GameObject : Object {
 	internal readonly Transform tr;
 	internal bool act = true, keep, asset;
 	public string tag = "Untagged";
-	public int layer;
 	public GameObject() : this("New Game Object") {}
 	public GameObject(string name) {
 		this.name = name;
@@ -48,14 +43,12 @@ public sealed class GameObject : Object {
 		asset = Driver.mode == 2;
 		if (!asset) Driver.objects.Add(this);
 	}
-	public GameObject(string name, params Type[] components) : this(name) { foreach (var t in components) AddComponent(t); }
 	public Transform transform { get { return tr; } }
 	public GameObject gameObject { get { return this; } }
 	public bool active {
 		get { return act; }
 		set { if (act == value) return; act = value; foreach (var c in comps.ToArray()) if (c is Behaviour b) b.Refresh(); }
 	}
-	public bool activeSelf { get { return act; } }
 	public void SetActiveRecursively(bool v) { foreach (var g in Tree()) g.active = v; }
 	internal IEnumerable<GameObject> Tree() {
 		yield return this;
@@ -73,10 +66,7 @@ public sealed class GameObject : Object {
 	}
 	public Component GetComponent(Type t) { foreach (var c in comps) if (t.IsInstanceOfType(c)) return c; return null; }
 	public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
-	public Component[] GetComponents(Type t) { return comps.Where(t.IsInstanceOfType).ToArray(); }
 	public T[] GetComponents<T>() where T : Component { return comps.OfType<T>().ToArray(); }
-	public Component GetComponentInChildren(Type t) { return GetComponentsInChildren(t, false).FirstOrDefault(); }
-	public T GetComponentInChildren<T>() where T : Component { return (T)GetComponentInChildren(typeof(T)); }
 	public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) {
 		return Tree().Where(g => includeInactive || g.act).SelectMany(g => g.comps).Where(t.IsInstanceOfType).ToArray();
 	}
@@ -87,16 +77,10 @@ public sealed class GameObject : Object {
 	public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 	public Renderer renderer { get { return GetComponent<Renderer>(); } }
 	public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
-	public Camera camera { get { return GetComponent<Camera>(); } }
 
-	public void SendMessage(string m) { SendMessage(m, null, SendMessageOptions.RequireReceiver); }
 	public void SendMessage(string m, object v) { SendMessage(m, v, SendMessageOptions.RequireReceiver); }
 	public void SendMessage(string m, SendMessageOptions o) { SendMessage(m, null, o); }
 	public void SendMessage(string m, object v, SendMessageOptions o) { Deliver(new[] { this }, m, v, o); }
-	public void BroadcastMessage(string m) { BroadcastMessage(m, null, SendMessageOptions.RequireReceiver); }
-	public void BroadcastMessage(string m, object v) { BroadcastMessage(m, v, SendMessageOptions.RequireReceiver); }
-	public void BroadcastMessage(string m, SendMessageOptions o) { BroadcastMessage(m, null, o); }
-	public void BroadcastMessage(string m, object v, SendMessageOptions o) { Deliver(Tree().ToList(), m, v, o); }
 	static void Deliver(IList<GameObject> gs, string m, object v, SendMessageOptions o) {
 		bool any = false;
 		foreach (var g in gs) foreach (var c in g.comps.ToArray()) if (c is MonoBehaviour b && !b.destroyed) any |= Driver.Send(b, m, v, v != null);
@@ -126,26 +110,14 @@ public class Component : Object {
 	public GameObject gameObject { get { return go; } }
 	public Transform transform { get { return go?.tr; } }
 	public override string name { get { return go.name; } set { go.name = value; } }
-	public string tag { get { return go.tag; } set { go.tag = value; } }
-	public Component GetComponent(Type t) { return go.GetComponent(t); }
 	public T GetComponent<T>() where T : Component { return go.GetComponent<T>(); }
-	public Component[] GetComponents(Type t) { return go.GetComponents(t); }
 	public T[] GetComponents<T>() where T : Component { return go.GetComponents<T>(); }
-	public T GetComponentInChildren<T>() where T : Component { return go.GetComponentInChildren<T>(); }
 	public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component { return go.GetComponentsInChildren<T>(includeInactive); }
-	public Animation animation { get { return go.animation; } }
-	public AudioSource audio { get { return go.audio; } }
 	public Renderer renderer { get { return go.renderer; } }
 	public ParticleEmitter particleEmitter { get { return go.particleEmitter; } }
-	public Camera camera { get { return go.camera; } }
-	public void SendMessage(string m) { go.SendMessage(m); }
 	public void SendMessage(string m, object v) { go.SendMessage(m, v); }
 	public void SendMessage(string m, SendMessageOptions o) { go.SendMessage(m, o); }
 	public void SendMessage(string m, object v, SendMessageOptions o) { go.SendMessage(m, v, o); }
-	public void BroadcastMessage(string m) { go.BroadcastMessage(m); }
-	public void BroadcastMessage(string m, object v) { go.BroadcastMessage(m, v); }
-	public void BroadcastMessage(string m, SendMessageOptions o) { go.BroadcastMessage(m, o); }
-	public void BroadcastMessage(string m, object v, SendMessageOptions o) { go.BroadcastMessage(m, v, o); }
 }
 
 public class Behaviour : Component {
@@ -171,20 +143,13 @@ public class Transform : Component, IEnumerable {
 			ls = p == null ? ws : Div(ws, p.lossyScale);
 		}
 	}
-	public Transform root { get { return p == null ? this : p.root; } }
-	public int childCount { get { return children.Count; } }
-	public Transform GetChild(int i) { return children[i]; }
 	public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 	public Transform Find(string path) {
 		Transform t = this;
 		foreach (var s in path.Split('/')) { t = t.children.FirstOrDefault(c => c.go.name == s); if (t == null) return null; }
 		return t;
 	}
-	public Transform FindChild(string path) { return Find(path); }
-	public bool IsChildOf(Transform t) { for (var x = this; x != null; x = x.p) if (x == t) return true; return false; }
-	public void DetachChildren() { foreach (var c in children.ToArray()) c.parent = null; }
 	public Vector3 localPosition { get { return lp; } set { lp = value; } }
-	public Quaternion localRotation { get { return lr; } set { lr = value; } }
 	public Vector3 localScale { get { return ls; } set { ls = value; } }
 	public Vector3 position {
 		get { return p == null ? lp : p.TransformPoint(lp); }
@@ -195,21 +160,11 @@ public class Transform : Component, IEnumerable {
 		set { lr = p == null ? value : Quaternion.Inverse(p.rotation) * value; }
 	}
 	public Vector3 lossyScale { get { return p == null ? ls : Vector3.Scale(p.lossyScale, ls); } }
-	public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-	public Vector3 localEulerAngles { get { return lr.eulerAngles; } set { lr = Quaternion.Euler(value); } }
-	public Vector3 right { get { return rotation * Vector3.right; } }
 	public Vector3 up { get { return rotation * Vector3.up; } }
-	public Vector3 forward { get { return rotation * Vector3.forward; } }
 	public Vector3 TransformPoint(Vector3 v) { return position + rotation * Vector3.Scale(lossyScale, v); }
 	public Vector3 InverseTransformPoint(Vector3 v) { return Div(Quaternion.Inverse(rotation) * (v - position), lossyScale); }
-	public Vector3 TransformDirection(Vector3 v) { return rotation * v; }
-	public Vector3 InverseTransformDirection(Vector3 v) { return Quaternion.Inverse(rotation) * v; }
-	public void Translate(Vector3 v) { Translate(v, Space.Self); }
-	public void Translate(Vector3 v, Space s) { position += s == Space.Self ? rotation * v : v; }
-	public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-	public void Rotate(Vector3 e) { Rotate(e, Space.Self); }
-	public void Rotate(Vector3 e, Space s) { if (s == Space.Self) lr = lr * Quaternion.Euler(e); else rotation = Quaternion.Euler(e) * rotation; }
-	public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
+	public void Translate(Vector3 v) { position += rotation * v; }
+	public void Rotate(Vector3 e) { lr = lr * Quaternion.Euler(e.x, e.y, e.z); }
 	static Vector3 Div(Vector3 a, Vector3 b) { return new Vector3(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z); }
 }
 
@@ -225,7 +180,7 @@ static class Cloner {
 		var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 		var pairs = new List<(Component s, Component d)>();
 		foreach (var s in g.Tree()) {
-			var d = new GameObject(s == g ? s.name + "(Clone)" : s.name) { act = s.act, tag = s.tag, layer = s.layer };
+			var d = new GameObject(s == g ? s.name + "(Clone)" : s.name) { act = s.act, tag = s.tag };
 			map[s] = d; map[s.tr] = d.tr;
 			if (s == g) { d.tr.lp = pos ?? s.tr.position; d.tr.lr = rot ?? s.tr.rotation; }
 			else { d.tr.Attach((Transform)map[s.tr.p]); d.tr.lp = s.tr.lp; d.tr.lr = s.tr.lr; }

@@ -2,8 +2,8 @@
 using UnityEngine;
 
 public static class Muneris {
-	public enum MessageType { Text, Credits }
-	public enum AdAlignment { TOP, BOTTOM }
+	public enum MessageType { Credits = 1 }
+	public enum AdAlignment { TOP }
 
 	public class Message {
 		public MessageType type;

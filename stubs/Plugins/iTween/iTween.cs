@@ -5,9 +5,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public class iTween : MonoBehaviour {
-	public enum EaseType { easeInQuad, easeOutQuad, easeInOutQuad, easeInCubic, easeOutCubic, easeInOutCubic, easeInQuart, easeOutQuart, easeInOutQuart, easeInQuint, easeOutQuint, easeInOutQuint,
-		easeInSine, easeOutSine, easeInOutSine, easeInExpo, easeOutExpo, easeInOutExpo, easeInCirc, easeOutCirc, easeInOutCirc, linear, spring,
-		easeInBounce, easeOutBounce, easeInOutBounce, easeInBack, easeOutBack, easeInOutBack }
+	public enum EaseType { easeInQuad, easeOutQuad, easeInOutQuart, easeOutExpo, easeInOutExpo, linear, spring, easeInOutBack }
 	public enum LoopType { none, loop, pingPong }
 
 	static readonly List<iTween> tweens = new List<iTween>();

@@ -9,7 +9,6 @@ public class tk2dSpriteDefinition {
 }
 
 public class tk2dSpriteCollectionData : MonoBehaviour {
-	public string spriteCollectionName;
 	public tk2dSpriteDefinition[] spriteDefinitions = new tk2dSpriteDefinition[0];
 	[SerializeField] int blankState; // 0 not yet known, 1 blank (accepts any name), 2 fixed names
 

@@ -4,13 +4,11 @@ using UnityEngine;
 public class tk2dTextMesh : MonoBehaviour {
 	[SerializeField] string _text = "";
 	[SerializeField] Color _color = Color.white;
-	[SerializeField] Vector3 _scale = Vector3.one;
 	public int maxChars = 255; // real default 16 is set per object in the inspector; scenes here are built by code
 	string shown = "";
 
 	public string text { get { return _text; } set { _text = value ?? ""; } }
 	public Color color { get { return _color; } set { _color = value; } }
-	public Vector3 scale { get { return _scale; } set { _scale = value; } }
 
 	public void Commit() {
 		string visible = _text.Length > maxChars ? _text.Substring(0, Mathf.Max(maxChars, 0)) : _text;

@@ -397,6 +397,7 @@ public abstract class Stage : MonoBehaviour {
 		this._aliveEnemyCount ++;
 		
 		this.enemies[index] = enemy;
+		enemy.isAttackingPaused = !isCombatSystemEnabled;
 		//delete holes
 		this.freeHoles.RemoveAll(delegate(Transform t) {
 			return t == this.points[index];
