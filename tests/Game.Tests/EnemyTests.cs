@@ -37,11 +37,7 @@ public class EnemyTests
 		for (int z = 0; z <= zone; z++)
 			for (int l = 0; l < (z < zone ? p.zoneStatusList[z].levelStatusList.Count : level); l++) p.zoneStatusList[z].levelStatusList[l].isPassed = true;
 		p.isInventoryTutorialCompleted = true;
-		SharedData.newPlayer(p, 0);
-		GlobalStatus.sharedInstance.latestSaveIndex = 0;
-		GlobalStatus.Save();
-		Play.Start("SaveLoadScene", false, data);
-		Play.Do("wait 3; tap tap to start; wait 1; tap continue; wait 1.5");
+		data = Play.Continue(p, data);
 		SharedData.selectedZoneIndex = zone;
 		NavigationController.sharedInstance.pushScene(SharedData.getZoneSceneName());
 		Play.Do("wait 1; tap level btn " + level + "; wait 1; tap dialog yes button; wait 2");

@@ -29,6 +29,18 @@ public static class Play
 		return data;
 	}
 
+	// a player saved in the first slot as the latest, then continued from the title as a player would
+	public static string Continue(Player player, string data = null)
+	{
+		data = Start("SaveLoadScene", false, data);
+		SharedData.newPlayer(player, 0);
+		GlobalStatus.sharedInstance.latestSaveIndex = 0;
+		GlobalStatus.Save();
+		Start("SaveLoadScene", false, data);
+		Do("wait 3; tap tap to start; wait 1; tap continue; wait 1.5");
+		return data;
+	}
+
 	public static void Do(string commands)
 	{
 		Host.Run(new StringReader(commands.Replace("; ", "\n")));

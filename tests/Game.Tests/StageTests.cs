@@ -9,16 +9,11 @@ public class StageTests
 	// a saved player of that career past the tutorial, continued from the title into the garden's level map
 	static string Continue(CareerIndex career)
 	{
-		string data = Play.Start("SaveLoadScene");
+		Play.Start("SaveLoadScene");
 		var p = new Player(career);
 		p.zoneStatusList[0].levelStatusList[0].isPassed = true;
 		p.isInventoryTutorialCompleted = true;
-		SharedData.newPlayer(p, 0);
-		GlobalStatus.sharedInstance.latestSaveIndex = 0;
-		GlobalStatus.Save();
-		Play.Start("SaveLoadScene", false, data);
-		Play.Do("wait 3; tap tap to start; wait 1; tap continue; wait 1.5");
-		return data;
+		return Play.Continue(p);
 	}
 
 	static void Open(int level) { Play.Do("wait 1; tap level btn " + level + "; wait .3; tap dialog yes button; wait 2.5"); }

@@ -183,19 +183,10 @@ public class iTween : MonoBehaviour {
 	static float In(string curve, float t, float s) {
 		switch (curve) {
 		case "Quad": return t * t;
-		case "Cubic": return t * t * t;
 		case "Quart": return t * t * t * t;
-		case "Quint": return t * t * t * t * t;
-		case "Sine": return 1 - (float)Math.Cos(t * Math.PI / 2);
 		case "Expo": return (float)Math.Pow(2, 10 * (t - 1));
-		case "Circ": return 1 - (float)Math.Sqrt(1 - t * t);
-		case "Back": return t * t * ((s + 1) * t - s);
-		default: // Bounce
-			float u = 1 - t;
-			if (u < 1 / 2.75f) return 1 - 7.5625f * u * u;
-			if (u < 2 / 2.75f) { u -= 1.5f / 2.75f; return 1 - (7.5625f * u * u + 0.75f); }
-			if (u < 2.5f / 2.75f) { u -= 2.25f / 2.75f; return 1 - (7.5625f * u * u + 0.9375f); }
-			u -= 2.625f / 2.75f; return 1 - (7.5625f * u * u + 0.984375f);
+		default: return t * t * ((s + 1) * t - s); // Back
 		}
 	}
+
 }
