@@ -71,6 +71,17 @@ public class BossTests
 	}
 
 	[Fact]
+	public void ShadowBossAttackRestartsTheWaves()
+	{
+		Open(2, 9);
+		// the holes are cleared but the boss is never tapped: its attack must bring minions back
+		Fight("pt4", "Shadow Dragon attacks", 60);
+		int attack = Play.lines.FindIndex(l => l.Contains("Shadow Dragon attacks"));
+		Play.Do("wait 3");
+		Assert.Contains(Play.lines.Skip(attack), l => l.Contains("rises in pt"));
+	}
+
+	[Fact]
 	public void SilverDragonWeakPointsHurtItTrapsHurtThePlayerMissesHealItAndTheBoardMoves()
 	{
 		Open(2, 18);
@@ -91,6 +102,26 @@ public class BossTests
 		Play.Expect("armor 9");
 		Fight("XangorFire(Clone)", "Win Stage:3 Level:9", 80);
 		Assert.True(Damages("King Xangor").Length >= 6);
+	}
+
+	[Fact]
+	public void XangorSwitchesItsFirePatternOnlyBelowThePhaseHpRatio()
+	{
+		Open(3, 9);
+		var hurricane = ((XDFGHurricane.XDFGHurricaneProperty)((XDFGHurricane)Object.FindObjectOfType(typeof(XDFGHurricane))).getProperty()).def;
+		var seen = new System.Collections.Generic.HashSet<XangorFire>();
+		string made = "";
+		for (int i = 0; i < 400 && seen.Count < 32; i++) {
+			foreach (XangorFire f in Object.FindObjectsOfType(typeof(XangorFire)))
+				if (seen.Add(f)) {
+					made += f.def == hurricane ? "H" : "M";
+					if (seen.Count is 1 or 2 or 13) Play.Do("wait .2; tap XangorFire(Clone)");
+				}
+			Play.Do("wait .1");
+		}
+		// hits on fires 1, 2 (600 -> 396) keep the 1st phase: 6-fire Hurricanes; the hit on fire 13 (-> 294 < 0.5) makes the next attacks Hurricane, MixRadiance (8 fires)
+		Assert.Equal(new[] { 102, 102, 102 }, Damages("King Xangor"));
+		Assert.Equal(new string('H', 24) + new string('M', 8), made);
 	}
 
 	[Fact]
