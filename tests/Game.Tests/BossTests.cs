@@ -105,6 +105,22 @@ public class BossTests
 	}
 
 	[Fact]
+	public void OneXangorFireReachingThePlayerCostsItsDamage()
+	{
+		Open(3, 9);
+		Player p = ((Stage)Object.FindObjectOfType(typeof(Stage))).player;
+		int arrived = 0;
+		XangorFire.onAttack += f => arrived++;
+		float life = 0;
+		for (int i = 0; i < 300 && arrived == 0; i++) {
+			life = p.getCurrentHP() + p.getCurrentArmor();
+			Play.Do("wait .03");
+		}
+		Assert.Equal(1, arrived);
+		Assert.Equal(life - 3, p.getCurrentHP() + p.getCurrentArmor(), 0);
+	}
+
+	[Fact]
 	public void XangorSwitchesItsFirePatternOnlyBelowThePhaseHpRatio()
 	{
 		Open(3, 9);
@@ -162,5 +178,22 @@ public class BossTests
 		Assert.Equal(2, Object.FindObjectsOfType(typeof(GameObject)).Cast<GameObject>().Count(g => g.name == "TutorialStageTip(Clone)"));
 		for (int i = 0; i < 30 && !skill.enabled; i++) Play.Do("tap pt0; tap pt1; tap pt2; tap pt3; tap pt4; tap pt5; tap pt6; tap pt7; tap pt8; wait .5");
 		Assert.True(skill.enabled);
+	}
+
+	[Fact]
+	public void GardenTutorialWeaponStaysOffOnResumeUntilTheSkillIsUsed()
+	{
+		Play.Start("WorldMap", true);
+		SharedData.currentPlayer.zoneStatusList[0].levelStatusList[0].isPassed = false;
+		Enter(0, 0);
+		var skill = GameObject.Find("skill 0").GetComponent<HTOButton>();
+		for (int i = 0; i < 30 && !skill.enabled; i++) Play.Do("tap pt0; tap pt1; tap pt2; tap pt3; tap pt4; tap pt5; tap pt6; tap pt7; tap pt8; wait .5");
+		var weapon = ((Stage)Object.FindObjectOfType(typeof(Stage))).attacker.gestureRecognizer;
+		Play.Do("wait 1; tap pause; wait .2; tap resume; wait .2");
+		Assert.False(weapon.isEnabled);
+		Play.Do("tap skill 0; wait 2");
+		Assert.True(weapon.isEnabled);
+		Play.Do("tap pause; wait .2; tap resume; wait .2");
+		Assert.True(weapon.isEnabled);
 	}
 }

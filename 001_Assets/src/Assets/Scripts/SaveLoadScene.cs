@@ -202,6 +202,7 @@ public class SaveLoadScene : MonoBehaviour
                     break;
                 case "test":
                     SharedData.testPlayer();
+                    SharedData.selectedZoneIndex = SharedData.currentPlayer.latestZoneIndex;
                     destroyBanner();
                     NavigationController.sharedInstance.pushScene("WorldMap");
                     break;

@@ -53,6 +53,12 @@ public class XangorDragon : StandardEnemy {
 		XangorFire.onDismiss += onFireDismiss;
 	}
 	
+	public override void release(){
+		XangorFire.onAttack -= onFireAttack;
+		XangorFire.onDismiss -= onFireDismiss;
+		base.release();
+	}
+	
 	public override void showUp(){
 		base.showUp();
 		stopAttacking();
@@ -99,7 +105,7 @@ public class XangorDragon : StandardEnemy {
 	
 	protected void onFireDismiss(XangorFire sender){
 		fires.Remove(sender);
-		if(onRemoveEventPoint != null) onRemoveEventPoint(new List<EventPoint>{sender.eventPoint});
+		onRemoveEventPoint(new List<EventPoint>{sender.eventPoint});
 	}
 	
 	public void onGeneratorFinish(XangorDragonFireGenerator sender){

@@ -16,6 +16,11 @@ public class PropertyComponentLoader {
 	}
 	
 	public List<PropertyComponent> load(object owner) {
+		return load(owner, false);
+	}
+	
+	// asTemplates: the enemies of a file loaded through a pointer are only copied; they stay hidden and each copy runs its own onInit
+	public List<PropertyComponent> load(object owner, bool asTemplates) {
 		TextAsset asset = (TextAsset)Resources.Load(fileName, typeof(TextAsset));
 		if (asset == null) {
 			throw new Exception("PropertyComponentLoader: no data file " + fileName);
@@ -43,7 +48,11 @@ public class PropertyComponentLoader {
 			list[i].init(owner, props[i], list);
 		}
 		foreach (PropertyComponent component in list) {
-			component.onInit();
+			if (asTemplates && component is Enemy) {
+				component.gameObject.SetActiveRecursively(false);
+			} else {
+				component.onInit();
+			}
 		}
 		return list;
 	}

@@ -19,7 +19,7 @@ public class PropertyComponentPointer {
 		if (!string.IsNullOrEmpty(str)) {
 			List<PropertyComponent> list;
 			if (!fileCache.TryGetValue(str, out list) || list.Exists(c => c == null)) {
-				list = new PropertyComponentLoader(str).load(from.owner);
+				list = new PropertyComponentLoader(str).load(from.owner, true);
 				fileCache[str] = list;
 			}
 			return list[index];

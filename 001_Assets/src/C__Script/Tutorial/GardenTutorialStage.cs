@@ -78,6 +78,7 @@ public class GardenTutorialStage : StandardStage {
 	protected override void evaluateSkill (int index){
 		base.evaluateSkill(index);
 		clearTips();
+		disableAttacker = false;
 	}
 	
 	public override void setDisplayPauseMenu(bool isDisplay){

@@ -153,6 +153,13 @@ public class Mathias : StandardEnemy
         }
     }
 
+    public override void release()
+    {
+        XangorFire.onAttack -= new XangorFire.OnAttack(onFireAttack);
+        XangorFire.onDismiss -= new XangorFire.OnDie(onFireDismiss);
+        base.release();
+    }
+
     protected override void onDie()
     {
         base.onDie();
