@@ -73,14 +73,16 @@ public class Skill {
 			player.setCurrentHP(player.getCurrentHP() + def.heal);
 		} else {
 			bool isIce = id.StartsWith("Ice");
+			if (isIce) {
+				// the slow covers the whole screen: every enemy's points
+				stage.receiveEvent(new SlowEvent(this, new HTO3DCircle(Vector3.zero, Mathf.Infinity), new SlowAttribute() { factor = def.slowFactor, duration = def.slowDuration }));
+			}
 			foreach (Enemy enemy in new List<Enemy>(stage.enemies)) {
-				if (enemy == null || enemy.isGoingToDie()) {
+				if (isIce || enemy == null || enemy.isGoingToDie()) {
 					continue;
 				}
 				EventPoint point = enemy.eventPoints.Find(p => p is WeakPoint);
-				if (isIce) {
-					enemy.slowAt(new SlowAttribute() { factor = def.slowFactor, duration = def.slowDuration }, point);
-				} else if (point != null) {
+				if (point != null) {
 					// a weak point may belong to a part of the enemy (RockDragon)
 					Enemy target = (point.owner as Enemy) ?? enemy;
 					target.reduceHPAt(this, target.invulnerable ? 0f : Mathf.Max(0f, def.damage - target.enemyProperty.attribute.defense), point);
