@@ -16,6 +16,7 @@ public static class MenuScenes
 		s["WorldMap"] = WorldMap;
 		s["StoryScene"] = () => { Build.Camera(); Build.Obj("StoryScene").AddComponent<StoryScene>(); Build.Button("skip", null, 4.2f, -2.7f); };
 		s["CharacterStatus"] = CharacterStatus;
+		s["Test"] = () => { Build.Camera(); Add<Test>("Test").sceneNames = new List<string> { "StartScene", "SaveLoadScene", "WorldMap" }; };
 		var zones = SharedData.zoneSettings;
 		for (int i = 0; i < zones.Count; i++) {
 			int zone = i;
@@ -193,7 +194,7 @@ public static class MenuScenes
 		Transform content = Build.Obj("content", bar.transform).transform;
 		Build.Set(Build.Set(Build.Set(bar, "_frame", new Rect(0, 0, 9.6f, 6.4f)), "_contentSize", new Vector2(9.6f * n, 6.4f)), "_content", content);
 		bar.addGestureRecognizerName = "WorldMap";
-		bar.snapDistantThreshold = 4.8f;
+		bar.snapDistantThreshold = 9.6f * n;	// a drag past the last open zone snaps back to it
 		bar.snapSpeedThreshold = 9.6f;
 		w.mapScrollBar = bar;
 		w.zonePositions = Enumerable.Range(0, n).Select(i => -9.6f * i).ToList();
@@ -210,7 +211,6 @@ public static class MenuScenes
 
 	static void LevelMap(int zone)
 	{
-		if (SharedData.selectedZoneIndex != zone) SharedData.selectedZoneIndex = zone;
 		Build.Camera();
 		int n = SharedData.getLevelSettings(zone).Count;
 		Transform grid = Build.Obj("Grid").transform;

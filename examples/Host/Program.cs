@@ -44,6 +44,7 @@ public static class Host
 			float[] n = arg.Split(' ').Select(s => float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : 0).ToArray();
 			switch (w[0]) {
 			case "tap": Press(arg, 0); break;
+			case "look": Look(arg); break;
 			case "press":
 				int k = arg.LastIndexOf(' ');
 				Press(arg.Substring(0, k), n[n.Length - 1]);
@@ -63,11 +64,40 @@ public static class Host
 		}
 	}
 
+	// the latest made of the active objects so named (the dialog on top), else of the hidden ones (an empty slot's icon), or a path
+	static GameObject Pick(string name)
+	{
+		if (name.Contains('/')) return GameObject.Find(name);
+		GameObject g = UnityEngine.Object.FindObjectsOfType(typeof(GameObject)).Cast<GameObject>().LastOrDefault(o => o.name == name)
+			?? Resources.FindObjectsOfTypeAll(typeof(GameObject)).Cast<GameObject>().LastOrDefault(o => o.name == name);
+		if (g == null) Driver.Print("[host] no object " + name);
+		return g;
+	}
+
+	// what the screen shows of an object: shown or hidden, place, turn and scale, its sprite and text with their colours
+	static void Look(string name)
+	{
+		GameObject g = Pick(name);
+		if (g == null) return;
+		Transform t = g.transform;
+		Quaternion q = t.rotation;
+		float turn = 2 * Mathf.Atan2(new Vector3(q.x, q.y, q.z).magnitude, q.w) * Mathf.Rad2Deg;
+		if (turn > 180) turn -= 360;
+		if (q.x + q.y + q.z < 0) turn = -turn;
+		string s = name + ": " + (g.active ? "shown" : "hidden") + " at " + new Vector2(t.position.x, t.position.y);
+		if (Math.Abs(turn) >= 0.05f) s += ", turn " + turn.ToString("0.#", CultureInfo.InvariantCulture);
+		if (t.lossyScale != Vector3.one) s += ", scale " + new Vector2(t.lossyScale.x, t.lossyScale.y);
+		tk2dBaseSprite sprite = g.GetComponent<tk2dBaseSprite>();
+		if (sprite != null) s += ", sprite " + (sprite.CurrentSprite != null ? sprite.CurrentSprite.name : "none") + (sprite.color.Equals(Color.white) ? "" : " " + sprite.color);
+		tk2dTextMesh text = g.GetComponent<tk2dTextMesh>();
+		if (text != null) s += ", text \"" + text.text + "\"" + (text.color.Equals(Color.white) ? "" : " " + text.color);
+		Driver.Print("[look] " + s);
+	}
+
 	static void Press(string name, float seconds)
 	{
-		// the latest made of the active objects so named (the dialog on top), or a path
-		GameObject g = name.Contains('/') ? GameObject.Find(name) : UnityEngine.Object.FindObjectsOfType(typeof(GameObject)).Cast<GameObject>().LastOrDefault(o => o.name == name);
-		if (g == null) { Driver.Print("[host] no object " + name); return; }
+		GameObject g = Pick(name);
+		if (g == null) return;
 		Vector3 p = Camera.main.WorldToScreenPoint(g.transform.position);
 		Touch(p, TouchPhase.Began);
 		for (float t = Driver.frameTime; t < seconds; t += Driver.frameTime) Touch(p, TouchPhase.Stationary);

@@ -47,6 +47,9 @@ public static class Resources {
 	internal static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 	static readonly string[] exts = { ".xml", ".txt", ".json", ".bytes" };
 	public static Object Load(string path) { return Load(path, typeof(Object)); }
+	public static Object[] FindObjectsOfTypeAll(Type type) {
+		return Driver.objects.Where(g => !g.destroyed).SelectMany(g => new Object[] { g }.Concat(g.comps)).Where(type.IsInstanceOfType).ToArray();
+	}
 	public static Object Load(string path, Type type) {
 		Object o;
 		if (!cache.TryGetValue(path, out o)) {

@@ -28,7 +28,7 @@ public class BossTests
 			Map(zone);
 		}
 		Play.Do("tap level btn " + level + "; wait 1; tap dialog yes button; wait 2");
-		for (int i = 0; i < 8 && !Play.Saw("no object message"); i++) Play.Do("tap message; wait .5");
+		for (int i = 0; i < 8 && GameObject.Find("message") != null; i++) Play.Do("tap message; wait .5");
 		Play.Do("wait 1; tap ok; wait 4");
 	}
 

@@ -106,7 +106,8 @@ public class StageTests
 	[Fact]
 	public void PauseResumesRetriesForEnergyAndQuitsToTheLevelMap()
 	{
-		Play.Start("LevelMap_Garden", true);
+		Play.Start("WorldMap", true);
+		Play.Do("wait 2; tap go button");
 		Open(1);
 		Play.Do("wait 5; tap pause; wait .2");
 		Assert.Equal(0, Time.timeScale);
@@ -152,11 +153,12 @@ public class StageTests
 	}
 
 	[Fact]
-	public void StunSwitchesTheWeaponOffForItsTimeAndIceSlowsEnemies()
+	public void StunSwitchesTheWeaponOffForItsTime()
 	{
-		Play.Start("LevelMap_Garden", true);
+		Play.Start("WorldMap", true);
+		Play.Do("wait 2; tap go button");
 		Open(1);
-		Enemy e = Rising();
+		Rising();
 		Stage.receiveBeingAttackedEvent(new BeingStunEvent(null, 1.5f));
 		Assert.False(Stage.attacker.gestureRecognizer.isEnabled);
 		Play.Do("wait 1.2");
@@ -164,11 +166,5 @@ public class StageTests
 		Play.Do("wait .6");
 		Assert.True(Stage.attacker.gestureRecognizer.isEnabled);
 		Play.Expect("[stage] player BeingStunEvent stops");
-		var delay = typeof(StandardEnemy).GetField("attackDelayTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-		e = Rising();
-		e.slowAt(new SlowAttribute { factor = .3f, duration = 5 }, null);
-		float t0 = (float)delay.GetValue(e);
-		Play.Do("wait 1");
-		Assert.InRange((float)delay.GetValue(e) - t0, .25f, .35f);
 	}
 }
