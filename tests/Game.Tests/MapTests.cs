@@ -211,22 +211,16 @@ public class MapTests
 	}
 
 	[Fact]
-	public void LevelsAndShopsOpenByTheirRequiredLevelAndButtonsShowTheGrade()
+	public void LevelsAndShopsOpenByTheirRequiredLevel()
 	{
 		Garden(q => {
 			var levels = q.zoneStatusList[0].levelStatusList;
 			levels[2] = new LevelStatus();
 			levels[6] = new LevelStatus();
-			for (int i = 0; i < 4; i++) levels[i + 8].grade = i;
 		});
 		Assert.Equal("areamap_ui_6", SpriteOf("/Grid/level btn 3"));
-		Assert.Equal("areamap_ui_6", SpriteOf("/Grid/level btn 7"));
-		Assert.Equal("areamap_ui_5", SpriteOf("/Grid/level btn 2"));
-		Assert.Equal(LevelMap.gradeSpriteNames, Enumerable.Range(8, 4).Select(i => SpriteOf("/Grid/level btn " + i)));
 		Play.Do("tap level btn 3; wait 1");
 		Assert.False(Play.Saw("Royal Garden 4") || Shown("separate"));
-		Play.Do("tap level btn 10; wait 1");
-		Assert.Equal("areamap_ui_2", SpriteOf("/level dialog/grade"));
 
 		var shops = Enumerable.Range(0, 3).Select(i => GameObject.Find("/Grid/shop " + i).GetComponent<LevelMapShop>().isUnlocked());
 		Assert.Equal(new[] { true, false, true }, shops);

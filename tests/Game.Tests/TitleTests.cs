@@ -68,20 +68,20 @@ public class TitleTests
 		Assert.False(TitleScene.startButton.enabled);
 	}
 
-	// SaveLoadScene.loadSave: a player who has not passed the first level goes to it, one who has not
-	// done the inventory tutorial to CharacterStatus, the others to their zone's level map
+	// SaveLoadScene.loadSave (a player who has not passed the first level goes to it: the first slot's test): one who
+	// has not done the inventory tutorial to CharacterStatus, the others to their zone's level map
 	[Fact]
 	public void ASlotOpensTheSceneItsProgressCallsFor()
 	{
 		string data = Play.Start("SaveLoadScene");
-		for (int i = 0; i < 3; i++) {
+		for (int i = 1; i < 3; i++) {
 			var p = new Player(CareerIndex.Hammer);
-			p.getLevelStatusList(0)[0].isPassed = i > 0;
+			p.getLevelStatusList(0)[0].isPassed = true;
 			p.isInventoryTutorialCompleted = i > 1;
 			SharedData.newPlayer(p, i);
 		}
-		string[] scenes = { "GardenTutorialStage", "CharacterStatus", "LevelMap_" + SharedData.zoneSettings[0].prefix };
-		for (int i = 0; i < 3; i++) {
+		string[] scenes = { null, "CharacterStatus", "LevelMap_" + SharedData.zoneSettings[0].prefix };
+		for (int i = 1; i < 3; i++) {
 			Play.Start("SaveLoadScene", false, data);
 			Play.Do(Title + "; tap start; wait 1; tap srd" + i + "; wait 3");
 			Assert.Equal(scenes[i], Play.Scene);
