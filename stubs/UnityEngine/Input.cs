@@ -49,7 +49,7 @@ public static class Screen {
 
 public class Camera : Behaviour {
 	public bool orthographic = true;
-	public float orthographicSize = 3.2f, fieldOfView = 60;
+	public float orthographicSize = 3.2f;
 	public static Camera main {
 		get {
 			Camera first = null;
@@ -61,13 +61,13 @@ public class Camera : Behaviour {
 		}
 	}
 	public static Camera mainCamera { get { return main; } }
-	float Scale(float z) { return Screen.height / (2 * (orthographic ? orthographicSize : Mathf.Max(z, 1e-6f) * Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2))); }
+	float Scale() { return Screen.height / (2 * orthographicSize); }
 	public Vector3 WorldToScreenPoint(Vector3 p) {
-		var c = transform.position; float z = p.z - c.z, s = Scale(z);
+		var c = transform.position; float z = p.z - c.z, s = Scale();
 		return new Vector3(Screen.width / 2f + (p.x - c.x) * s, Screen.height / 2f + (p.y - c.y) * s, z);
 	}
 	public Vector3 ScreenToWorldPoint(Vector3 p) {
-		var c = transform.position; float s = Scale(p.z);
+		var c = transform.position; float s = Scale();
 		return new Vector3(c.x + (p.x - Screen.width / 2f) / s, c.y + (p.y - Screen.height / 2f) / s, c.z + p.z);
 	}
 }

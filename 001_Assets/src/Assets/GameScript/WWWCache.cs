@@ -15,10 +15,17 @@ public class WWWCache {
 		get { return Path.Combine(Application.persistentDataPath, "WWWCache"); }
 	}
 
+	// The url's MD5 as upper-case hex, the kept file's name.
+	protected static string urlHash(string url) {
+		using (MD5 md5 = MD5.Create()) {
+			return BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(url))).Replace("-", "");
+		}
+	}
+
 	public static WWWCache LoadStringFromCacheOrDownload(string url, int version) {
 		WWWCache cache = new WWWCache();
 		cache.url = url;
-		cache.path = Path.Combine(folder, Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(url))) + "_" + version + ".txt");
+		cache.path = Path.Combine(folder, urlHash(url) + "_" + version + ".txt");
 		if (File.Exists(cache.path)) {
 			cache.cachedText = File.ReadAllText(cache.path);
 		} else {

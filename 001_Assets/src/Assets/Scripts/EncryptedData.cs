@@ -18,19 +18,33 @@ public class EncryptedData {
 
 	static Aes cipher() {
 		Aes aes = Aes.Create();
+		aes.Mode = CipherMode.CBC;
+		aes.Padding = PaddingMode.PKCS7;
 		aes.Key = Encoding.ASCII.GetBytes(cipherKey);
+		aes.IV = Encoding.ASCII.GetBytes(cipherIV);
 		return aes;
 	}
 
+	static byte[] crypt(ICryptoTransform transform, byte[] data) {
+		using (MemoryStream stream = new MemoryStream()) {
+			using (CryptoStream crypto = new CryptoStream(stream, transform, CryptoStreamMode.Write)) {
+				crypto.Write(data, 0, data.Length);
+			}
+			return stream.ToArray();
+		}
+	}
+
 	static string encrypt(string text) {
-		using (Aes aes = cipher()) {
-			return Convert.ToBase64String(aes.EncryptCbc(Encoding.UTF8.GetBytes(text), Encoding.ASCII.GetBytes(cipherIV)));
+		using (Aes aes = cipher())
+		using (ICryptoTransform encryptor = aes.CreateEncryptor()) {
+			return Convert.ToBase64String(crypt(encryptor, Encoding.UTF8.GetBytes(text)));
 		}
 	}
 
 	static string decrypt(string base64) {
-		using (Aes aes = cipher()) {
-			return Encoding.UTF8.GetString(aes.DecryptCbc(Convert.FromBase64String(base64.Trim()), Encoding.ASCII.GetBytes(cipherIV)));
+		using (Aes aes = cipher())
+		using (ICryptoTransform decryptor = aes.CreateDecryptor()) {
+			return Encoding.UTF8.GetString(crypt(decryptor, Convert.FromBase64String(base64.Trim())));
 		}
 	}
 

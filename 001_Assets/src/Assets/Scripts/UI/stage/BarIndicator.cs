@@ -3,7 +3,6 @@ using UnityEngine;
 // shows a 0..1 fill by scaling the bar along x
 public class BarIndicator : MonoBehaviour
 {
-	public Transform bar;	// the fill; this object when not set
 	public float animationDuration = 0.3f;
 
 	float fromIndex;
@@ -42,9 +41,8 @@ public class BarIndicator : MonoBehaviour
 
 	protected void apply(float index)
 	{
-		Transform target = bar != null ? bar : transform;
-		Vector3 scale = target.localScale;
+		Vector3 scale = transform.localScale;
 		scale.x = Mathf.Clamp01(index);
-		target.localScale = scale;
+		transform.localScale = scale;
 	}
 }
