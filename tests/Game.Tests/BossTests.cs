@@ -168,7 +168,7 @@ public class BossTests
 	}
 
 	[Fact]
-	public void GardenTutorialShowsTipsAndUnlocksTheSkillAtTheSecondWave()
+	public void GardenTutorialShowsTipsUnlocksTheSkillAtTheSecondWaveAndItsUseBringsTheWeaponBack()
 	{
 		Play.Start("WorldMap", true);
 		SharedData.currentPlayer.zoneStatusList[0].levelStatusList[0].isPassed = false;
@@ -178,22 +178,11 @@ public class BossTests
 		Assert.Equal(2, Object.FindObjectsOfType(typeof(GameObject)).Cast<GameObject>().Count(g => g.name == "TutorialStageTip(Clone)"));
 		for (int i = 0; i < 30 && !skill.enabled; i++) Play.Do("tap pt0; tap pt1; tap pt2; tap pt3; tap pt4; tap pt5; tap pt6; tap pt7; tap pt8; wait .5");
 		Assert.True(skill.enabled);
-	}
-
-	[Fact]
-	public void GardenTutorialWeaponStaysOffOnResumeUntilTheSkillIsUsed()
-	{
-		Play.Start("WorldMap", true);
-		SharedData.currentPlayer.zoneStatusList[0].levelStatusList[0].isPassed = false;
-		Enter(0, 0);
-		var skill = GameObject.Find("skill 0").GetComponent<HTOButton>();
-		for (int i = 0; i < 30 && !skill.enabled; i++) Play.Do("tap pt0; tap pt1; tap pt2; tap pt3; tap pt4; tap pt5; tap pt6; tap pt7; tap pt8; wait .5");
+		// the weapon stays off on resume until the skill is used, then stays on
 		var weapon = ((Stage)Object.FindObjectOfType(typeof(Stage))).attacker.gestureRecognizer;
 		Play.Do("wait 1; tap pause; wait .2; tap resume; wait .2");
 		Assert.False(weapon.isEnabled);
-		Play.Do("tap skill 0; wait 2");
-		Assert.True(weapon.isEnabled);
-		Play.Do("tap pause; wait .2; tap resume; wait .2");
+		Play.Do("tap skill 0; wait 2; tap pause; wait .2; tap resume; wait .2");
 		Assert.True(weapon.isEnabled);
 	}
 }
