@@ -68,8 +68,8 @@ public static class Host
 	static GameObject Pick(string name)
 	{
 		if (name.Contains('/')) return GameObject.Find(name);
-		GameObject g = UnityEngine.Object.FindObjectsOfType(typeof(GameObject)).Cast<GameObject>().LastOrDefault(o => o.name == name)
-			?? Resources.FindObjectsOfTypeAll(typeof(GameObject)).Cast<GameObject>().LastOrDefault(o => o.name == name);
+		var named = Resources.FindObjectsOfTypeAll(typeof(GameObject)).Cast<GameObject>().Where(o => o.name == name).ToList();
+		GameObject g = named.LastOrDefault(o => o.active) ?? named.LastOrDefault();
 		if (g == null) Driver.Print("[host] no object " + name);
 		return g;
 	}

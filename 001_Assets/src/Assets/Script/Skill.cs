@@ -76,16 +76,17 @@ public class Skill {
 			if (isIce) {
 				// the slow covers the whole screen: every enemy's points
 				stage.receiveEvent(new SlowEvent(this, new HTO3DCircle(Vector3.zero, Mathf.Infinity), new SlowAttribute() { factor = def.slowFactor, duration = def.slowDuration }));
-			}
-			foreach (Enemy enemy in new List<Enemy>(stage.enemies)) {
-				if (isIce || enemy == null || enemy.isGoingToDie()) {
-					continue;
-				}
-				EventPoint point = enemy.eventPoints.Find(p => p is WeakPoint);
-				if (point != null) {
-					// a weak point may belong to a part of the enemy (RockDragon)
-					Enemy target = (point.owner as Enemy) ?? enemy;
-					target.reduceHPAt(this, target.invulnerable ? 0f : Mathf.Max(0f, def.damage - target.enemyProperty.attribute.defense), point);
+			} else {
+				foreach (Enemy enemy in new List<Enemy>(stage.enemies)) {
+					if (enemy == null || enemy.isGoingToDie()) {
+						continue;
+					}
+					EventPoint point = enemy.eventPoints.Find(p => p is WeakPoint);
+					if (point != null) {
+						// a weak point may belong to a part of the enemy (RockDragon)
+						Enemy target = (point.owner as Enemy) ?? enemy;
+						target.reduceHPAt(this, target.invulnerable ? 0f : Mathf.Max(0f, def.damage - target.enemyProperty.attribute.defense), point);
+					}
 				}
 			}
 			
