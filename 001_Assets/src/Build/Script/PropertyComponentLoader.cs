@@ -19,7 +19,7 @@ public class PropertyComponentLoader {
 		return load(owner, false);
 	}
 	
-	// asTemplates: the enemies of a file loaded through a pointer are only copied; they stay hidden and each copy runs its own onInit
+	// asTemplates: the enemies and enemy animations of a file loaded through a pointer are only copied; they stay hidden and each copy runs its own onInit
 	public List<PropertyComponent> load(object owner, bool asTemplates) {
 		TextAsset asset = (TextAsset)Resources.Load(fileName, typeof(TextAsset));
 		if (asset == null) {
@@ -48,7 +48,7 @@ public class PropertyComponentLoader {
 			list[i].init(owner, props[i], list);
 		}
 		foreach (PropertyComponent component in list) {
-			if (asTemplates && component is Enemy) {
+			if (asTemplates && (component is Enemy || component is EnemyAnimation)) {
 				component.gameObject.SetActiveRecursively(false);
 			} else {
 				component.onInit();
