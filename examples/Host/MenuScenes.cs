@@ -131,7 +131,9 @@ public static class MenuScenes
 	static void SaveLoadScene()
 	{
 		Build.Camera();
-		var setting = Add<SettingPanel>("setting panel");
+		// the panel's Dialog starts first and hides it: SettingPanel starts when the panel is first shown
+		Dialog settingDialog = Dialog(Build.Obj("setting panel"));
+		var setting = settingDialog.gameObject.AddComponent<SettingPanel>();
 		Transform st = setting.transform;
 		setting.musicOn = Button("music on", st, -1, 0.5f);
 		setting.musicOff = Button("music off", st, 1, 0.5f);
@@ -142,7 +144,7 @@ public static class MenuScenes
 		Button("clear cache", st, 2.4f, 0.5f);
 
 		var s = Add<SaveLoadScene>("SaveLoadScene");
-		s.settingPanelDialog = Dialog(setting.gameObject);
+		s.settingPanelDialog = settingDialog;
 		s.saveRecordPanel = Build.Obj("save record panel").transform;
 		var r = Add<SaveRecordDialog>("save record", s.saveRecordPanel, 0, 1.5f);
 		Transform rt = r.transform;

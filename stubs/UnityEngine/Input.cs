@@ -8,6 +8,7 @@ public static class Time {
 	public static float deltaTime { get; private set; }
 	public static float timeScale { get; set; } = 1;
 	public static float realtimeSinceStartup { get { return (float)rt; } }
+	public static int frameCount { get { return Driver.frameCount; } }
 	internal static void Advance(float ft) { deltaTime = ft * timeScale; t += deltaTime; rt += ft; }
 	internal static void Reset() { t = rt = 0; deltaTime = 0; timeScale = 1; }
 }

@@ -8,8 +8,8 @@ using Xunit;
 // J1: boot against the content server stand-in (stubs/dlc served on 127.0.0.1:8765, as DLCSettings names it).
 public class BootTests
 {
-	// serves the repo's stubs/dlc on the port DLCSettings names while the action runs
-	static void WithServer(Action a)
+	// serves the repo's stubs/dlc on the port DLCSettings names while the action runs (the version file's text replaced when given)
+	static void WithServer(Action a, string version = null)
 	{
 		string dir = AppContext.BaseDirectory;
 		while (!File.Exists(Path.Combine(dir, "Game.csproj"))) dir = Path.GetDirectoryName(dir);
@@ -22,7 +22,8 @@ public class BootTests
 				while (true) {
 					var c = http.GetContext();
 					string f = Path.Combine(dir, c.Request.Url.AbsolutePath.TrimStart('/'));
-					if (File.Exists(f)) { byte[] b = File.ReadAllBytes(f); c.Response.OutputStream.Write(b, 0, b.Length); }
+					if (version != null && f.EndsWith("version.txt")) { byte[] b = System.Text.Encoding.UTF8.GetBytes(version); c.Response.OutputStream.Write(b, 0, b.Length); }
+					else if (File.Exists(f)) { byte[] b = File.ReadAllBytes(f); c.Response.OutputStream.Write(b, 0, b.Length); }
 					else c.Response.StatusCode = 404;
 					c.Response.Close();
 				}
@@ -68,6 +69,10 @@ public class BootTests
 		Play.Expect("[text] message: Network required to check for update.");
 		Play.Do("tap dialog yes button; wait 1");
 		Assert.Equal("StartScene", Play.Scene);
+
+		// an error page for the version, with no version saved yet: the same dialog
+		WithServer(() => { Play.Start("StartScene"); Play.Do("wait 1"); }, "<html>Service Unavailable</html>");
+		Play.Expect("[text] message: Network required to check for update.");
 
 		// down after the prompt: the bundle downloads fail (DownloadAsset.handleError, no onTryAgain set)
 		WithServer(() => { Play.Start("StartScene"); Play.Do("wait 1"); });

@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
@@ -37,6 +40,15 @@ public class BossTests
 	{
 		for (int k = 0; k < rounds && !Play.Saw(until); k++) Play.Do(string.Join("; ", Enumerable.Range(0, 9).Select(i => "tap pt" + i)) + "; tap " + taps + "; wait .3");
 		Play.Expect(until);
+	}
+
+	// weak points of the enemy that the stage still hits (StandardStage.eventPointManager) but the enemy no longer has
+	static IEnumerable<EventPoint> Stale(Enemy enemy)
+	{
+		const BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+		object manager = typeof(StandardStage).GetField("eventPointManager", hidden).GetValue(enemy.stage);
+		var points = (List<EventPoint>)manager.GetType().GetField("eventPoints", hidden).GetValue(manager);
+		return points.Where(p => p.owner == enemy && p.GetType() == typeof(WeakPoint) && !enemy.eventPoints.Contains(p));
 	}
 
 	static int[] Damages(string name)
@@ -125,7 +137,7 @@ public class BossTests
 	{
 		Open(3, 9);
 		var hurricane = ((XDFGHurricane.XDFGHurricaneProperty)((XDFGHurricane)Object.FindObjectOfType(typeof(XDFGHurricane))).getProperty()).def;
-		var seen = new System.Collections.Generic.HashSet<XangorFire>();
+		var seen = new HashSet<XangorFire>();
 		string made = "";
 		for (int i = 0; i < 400 && seen.Count < 32; i++) {
 			foreach (XangorFire f in Object.FindObjectsOfType(typeof(XangorFire)))
@@ -144,9 +156,11 @@ public class BossTests
 	public void MathiasFiresSummonsAndChargesAFireBallThenDies()
 	{
 		Open(3, 4);
+		var mathias = (Enemy)Object.FindObjectOfType(typeof(Mathias));
 		Fight("XangorFire(Clone); tap FloatingEnemy(Clone); tap boss pos", "Win Stage:3 Level:4", 80);
 		Play.Expect("Wisp dies");
 		Play.Expect("enemy name: Fire Ball");
+		Assert.Empty(Stale(mathias));	// each fire ball's weak point goes with it
 	}
 
 	[Fact]
@@ -157,6 +171,11 @@ public class BossTests
 		Play.Do("wait .1");
 		Assert.Single(Play.lines, l => l.Contains("Nyla in pt") && l.Contains(": hp"));
 		Assert.True(Play.lines.Count(l => l.StartsWith("[stage] Nyla in pt") && l.EndsWith(" dies")) >= 2);
+		// a set of one witch: its fakes and the real one are the same witch
+		var one = new WitchBossEnemyGenerator.WitchBossEnemyGeneratorProperty { wbeSets = new List<WitchBossEnemyGenerator.WBESet> {
+			new WitchBossEnemyGenerator.WBESet { repeatCount = 1, pointers = new List<PropertyComponentPointer> { new PropertyComponentPointer() } } } };
+		var sets = Task.Run(() => one.getEnemySets());
+		Assert.True(sets.Wait(5000) && sets.Result.Count == 2);
 	}
 
 	[Fact]

@@ -62,11 +62,11 @@ public class HelperTests
 		var sfx = Find<SFXManager>();
 		Assert.Equal(Camera.main.transform, sfx.transform.parent);
 		var clip = (AudioClip)Resources.Load("button", typeof(AudioClip));
-		clip.length = 0.5f;
-		sfx.playOneShotWithPitch(clip, 1.5f);
+		clip.length = 0.3f; // at half pitch it plays 0.6 s
+		sfx.playOneShotWithPitch(clip, 0.5f);
 		sfx.playOneShotWithPitch(null, 1);
 		var source = sfx.GetComponent<AudioSource>();
-		Assert.True(source.isPlaying && source.pitch == 1.5f && sfx.GetComponents<AudioSource>().Length == 1);
+		Assert.True(source.isPlaying && source.pitch == 0.5f && sfx.GetComponents<AudioSource>().Length == 1);
 
 		var move = Build.Obj("cloud").AddComponent<RepeatMove>();
 		move.minPos = -1; move.maxPos = 1; move.speed = 1;

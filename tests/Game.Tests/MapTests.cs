@@ -35,6 +35,13 @@ public class MapTests
 	{
 		Player p = Map(q => { q.zoneStatusList[0].isPassed = q.zoneStatusList[1].isPassed = true; q.zoneStatusList[1].isStoryPlayed = false; });
 		Play.Expect("[text] zone name: Royal Garden");
+		// a fast drag held still before the finger lifts does not fling on to the next zone
+		foreach (var (x, phase) in new[] { (700, TouchPhase.Began), (500, TouchPhase.Moved), (300, TouchPhase.Moved), (300, TouchPhase.Stationary), (300, TouchPhase.Stationary), (300, TouchPhase.Ended) }) {
+			Driver.Touch(0, new Vector2(x, 320), phase);
+			Driver.Frame();
+		}
+		Play.Do("wait 2");
+		Assert.Equal("[text] zone name: Royal Garden", Play.lines.Last(l => l.StartsWith("[text] zone name")));
 		Play.Do("tap arrow right; wait 2");
 		Play.Expect("[text] zone name: Whispering Forest");
 		Play.Do("drag 800 320 200 320; wait 2");
@@ -70,6 +77,8 @@ public class MapTests
 		string caption = "Kaeden arrives at the Whispering Forest at dawn.";
 		Assert.Equal("Kaeden arrives at the\r\nWhispering Forest at dawn.", TextUtils.WordWrap(caption, 30));
 		Assert.Equal("Hello\r\nWorld", TextUtils.WordWrap("Hello\r\nWorld", 30));
+		var narrow = System.Threading.Tasks.Task.Run(() => TextUtils.WordWrap("Ab", 1));
+		Assert.True(narrow.Wait(5000) && narrow.Result == "A\r\nb");
 	}
 
 	[Fact]
@@ -113,8 +122,10 @@ public class MapTests
 		Play.Expect("[text] title: Energy Required");
 		Play.Expect("[text] yes text: Get More");
 		Assert.Equal("LevelMap_Garden", Play.Scene);
+		Play.Do("tap dialog no button; wait 1; tap level btn 12; wait 1; tap dialog yes button; wait 1");
 		Play.Do("tap dialog yes button; wait 1");
 		Play.Expect("[text] message: 10");
+		Assert.Single(GetEnergyPanel.onFinish.GetInvocationList(), d => d.Method.Name == "onEnergyPanelFinish");
 		Play.Do("tap dialog yes button; wait 1");
 		Assert.Equal(100, p.energyGenerator.getEnergy());
 		Assert.Equal(9990, GlobalStatus.sharedInstance.cash);

@@ -82,9 +82,14 @@ public class StageTests
 		Play.Do("wait 1");
 		Play.Expect("[text] message: The ground shakes");
 		Play.Expect("[text] message: The goblins are gone");
-		Play.Do("tap message bg; wait 4");
+		Play.Do("tap message bg");
+		EndStagePanel end = null;
+		for (int i = 0; i < 60 && end == null; i++) { Play.Do("wait .1"); end = (EndStagePanel)UnityEngine.Object.FindObjectOfType(typeof(EndStagePanel)); }
+		Play.Do("wait .2; tap inventory; wait 4");	// a tap during the exp bar skips it to the end
 		Play.Expect("[text] grade name:");
 		Player p = Stage.player;
+		Assert.False(end.levelUp.gameObject.active);
+		Assert.Equal(1 - (float)p.exp / p.expRequirement, end.expBarShadow.scale.x, 3);
 		LevelStatus st = p.zoneStatusList[0].levelStatusList[1];
 		Assert.True(st.isPassed);
 		Assert.Equal(LevelStatus.getGrade(st.bestGameDuration, 60), st.grade);
@@ -114,7 +119,9 @@ public class StageTests
 		Play.Do("tap resume; wait .2");
 		Assert.Equal(1, Time.timeScale);
 		int energy = SharedData.currentPlayer.energyGenerator.getEnergy();
-		Play.Do("tap pause; wait .2; tap retry; wait 1");
+		Play.Do("tap pause; wait .2");
+		Stage.gameObject.SendMessage("OnApplicationPause", true);	// sent to the background with the menu open
+		Play.Do("tap retry; wait 1");
 		Assert.Equal(energy - 5, SharedData.currentPlayer.energyGenerator.getEnergy());
 		Assert.Equal("StandardStage", Play.Scene);
 		Play.Do("wait 5; tap pause; wait .2; tap quit; wait 2");

@@ -13,6 +13,8 @@ public class TitleTests
 
 	static bool Shown(string name) { return GameObject.Find(name) != null; }
 
+	static int TapHandlers(HTOButton b) { return DefaultUIGestureRecognizer.sharedInstance.onTouchTapped.GetInvocationList().Count(d => d.Target == (object)b); }
+
 	// a new game in the first slot, through start and careerSelection (no saves yet: start opens it directly)
 	static string NewGame(CareerIndex career = CareerIndex.Hammer)
 	{
@@ -168,6 +170,7 @@ public class TitleTests
 		Play.Do(Title + "; tap setting; wait 1");
 		Assert.False(Shown("clear cache"));
 		var panel = GameObject.Find("setting panel").GetComponent<SettingPanel>();
+		Assert.Equal(1, TapHandlers(panel.privacyPolicy));
 		Play.Do("tap music off; tap sfx off; wait 1");
 		Assert.True(panel.musicOn.enabled && panel.sfxOn.enabled);
 		Assert.False(panel.musicOff.enabled || panel.sfxOff.enabled);
@@ -175,6 +178,7 @@ public class TitleTests
 		Play.Do("tap PrivcayPolicy; tap Customer Service; tap dialog yes button; wait 1");
 		Play.Expect("[url] http://www.gamestudio.example/privacy.html");
 		Play.Expect("[muneris] ShowCustomerSupport");
+		Assert.Equal(0, TapHandlers(panel.privacyPolicy));
 
 		Play.Start("SaveLoadScene", true, data);
 		Assert.False(GlobalStatus.sharedInstance.isMusicEnabled || GlobalStatus.sharedInstance.isSFXEnabled);

@@ -16,6 +16,7 @@ public class SettingPanel : MonoBehaviour {
 		if(!Debug.isDebugBuild){
 			Destroy(GameObject.Find("clear cache"));
 		}
+		OnEnable();
 	}
 
 	protected void OnEnable(){

@@ -73,7 +73,7 @@ public class DraggingGestureRecognizer : GestureRecognizer
 		&& vector.fromPos != touch.position)
 		{
 			vector.fromPos = touch.position;
-			vector.fromTime = Time.time;
+			vector.fromTime = Time.realtimeSinceStartup;
 		}
 		return result;
 	}
@@ -94,7 +94,7 @@ public class DraggingGestureRecognizer : GestureRecognizer
 		if(touch.position != vector.fromPos)
 		{
 			vector.touch = touch;
-			vector.toTime = Time.time;
+			vector.toTime = Time.realtimeSinceStartup;
 
 			if(vector.duration <= 0)
 			{

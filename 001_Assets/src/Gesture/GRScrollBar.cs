@@ -7,6 +7,7 @@ public class GRScrollBar : ScrollBar
 	protected DraggingGR3D gr;
 
 	Vector3 lastVelocity;
+	int lastDragFrame;
 
 	public GRScrollBar ()
 	{
@@ -40,6 +41,7 @@ public class GRScrollBar : ScrollBar
 
 		scroll(vector.movement);
 		lastVelocity = vector.velocity;
+		lastDragFrame = Time.frameCount;
 
 		if(didScrollBarMove != null)
 		{
@@ -62,7 +64,8 @@ public class GRScrollBar : ScrollBar
 		{
 			return;
 		}
-		endScrolling(lastVelocity);
+		// a finger held still before it lifts ends the drag with no speed
+		endScrolling(Time.frameCount - lastDragFrame > 1 ? Vector3.zero : lastVelocity);
 		lastVelocity = Vector3.zero;
 	}
 

@@ -137,7 +137,9 @@ public class DownloadAsset : MonoBehaviour{
 		}
 		
 		string data = www.text;
-		int infoVersion = string.IsNullOrEmpty(data) ? -1 : int.Parse(data);
+		int infoVersion;
+		if(!int.TryParse(data, out infoVersion))
+			infoVersion = -1;
 		
 		if(string.IsNullOrEmpty(data) || infoVersion < 0) {
 			Debug.LogWarning(string.Format("DLC is disabled from server side\n{0}", www.error));
@@ -287,6 +289,7 @@ public class DownloadAsset : MonoBehaviour{
 			}
 			
 			startedDownloadCount = 0;
+			doneLoading = 0;
 			isDownloadStarted = true;
 		} else {
 			onFinish();
@@ -322,7 +325,7 @@ public class DownloadAsset : MonoBehaviour{
 			startedDownloadCount ++;
 		}
 		
-		if(doneLoading == download.Length) {
+		if(doneLoading == download.Length && Array.TrueForAll(download, d => d.isDone)) {
 			if(shouldUpdateBundleIndexMapping) {
 				saveBundleIndexMapping();
 			}

@@ -80,7 +80,8 @@ public class GetGPPanel : MonoBehaviour {
 			loading.SetActiveRecursively(true);
 			DefaultUIGestureRecognizer.sharedInstance.addHitTestObject(separateHTO);
 		} else {
-			loading.SetActiveRecursively(false);
+			if(loading != null)
+				loading.SetActiveRecursively(false);
 			DefaultUIGestureRecognizer.sharedInstance.removeHitTestObject(separateHTO);
 		}
 	}

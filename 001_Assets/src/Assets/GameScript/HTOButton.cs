@@ -57,7 +57,7 @@ public class HTOButton : MonoBehaviour
 	
 	protected void OnEnable()
 	{
-		if(!isStarted && hto==null)
+		if(!isStarted || hto==null)
 			return;
 		
 		onEnabled();

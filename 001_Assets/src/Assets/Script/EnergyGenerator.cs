@@ -60,7 +60,7 @@ public class EnergyGenerator {
 			FlurryController.LogEvent( "Backward time checked" );
 			delta = 0;
 			lastGeneratingTime = now;
-			onChange();
+			if( onChange != null ) onChange();
 		}
 
 		int intDelta = (int)(delta / energyGeneratingRate);

@@ -80,7 +80,7 @@ public class SaveVersion1_TypeMap {
 		typeMap.Add( typeof( Player ),        typeof( SaveVersion1.Player ) );
 	}
 	public static List<SaveVersion1.Skill> getAvailableSkills( SaveVersion1.Player player ) {
-		CareerIndex career = CareerIndex.Hammer;
+		CareerIndex career = (CareerIndex)player.career;
 		List<Skill> skillConstant = SkillConstant.sharedInstance.getSkillsForCareer( career );
 		List<SaveVersion1.Skill> skills = new List<SaveVersion1.Skill>();
 		foreach( var skill in skillConstant ) {

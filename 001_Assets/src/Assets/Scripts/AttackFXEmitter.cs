@@ -22,7 +22,7 @@ public class AttackFXEmitter : MonoBehaviour {
 		if (s != null)
 		{
 			s.Play(s.clipId);
-			tk2dSpriteAnimationClip clip = s.anim.clips[0];
+			tk2dSpriteAnimationClip clip = s.anim.clips[s.clipId];
 			float clipTime = clip.frames.Length / clip.fps;
 			StartCoroutine(delayDestroyGO(clipTime, s.gameObject));
 		}

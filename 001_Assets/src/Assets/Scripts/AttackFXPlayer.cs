@@ -24,7 +24,7 @@ public class AttackFXPlayer : MonoBehaviour {
 		
 		float clipTime = animationClone.animation.clip.length;
 		animationClone.animation.Play();
-		StartCoroutine(delayDestroyGO(clipTime, animationClone));
+		StartCoroutine(delayDestroyGO(clipTime, gameObject));
 	}
 	
 	public IEnumerator delayDestroyGO(float duration, GameObject go)

@@ -320,6 +320,7 @@ public class LevelMap : MonoBehaviour
 
     protected void onEnergyDialogButtonTapped(Dialog sender, int index)
     {
+        messageDialog.onDialogButtonTapped -= onEnergyDialogButtonTapped;
         setInputEnable(true);
 
         if (index == 1)

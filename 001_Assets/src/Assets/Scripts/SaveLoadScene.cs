@@ -361,6 +361,7 @@ public class SaveLoadScene : MonoBehaviour
 
     protected void onDeleteDialog(Dialog sender, int index)
     {
+        dialog.onDialogButtonTapped -= onDeleteDialog;
         if (index == 1)
         {
             if (GlobalStatus.sharedInstance.latestSaveIndex == selectedRecord)

@@ -94,6 +94,8 @@ public class SaveVersion1 : SaveVersion
 	{
 		Debug.Log ("SaveVersion1.upgradePlayerFromPrevVersion");
 		
+		if (newObject == null)
+			newObject = new SaveVersion1.Player ();
 		newObject.career = CareerIndex.Hammer;
 		newObject.availableSkills = SaveVersion1_TypeMap.getAvailableSkills (newObject);
 		newObject.energyGenerator = new EnergyGenerator(){_energy = EnergyGenerator.energyMax};

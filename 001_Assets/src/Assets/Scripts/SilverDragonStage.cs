@@ -19,6 +19,7 @@ public class SilverDragonStage : StandardStage {
 		silverDragon = ((SilverDragonEnemyGenerator)enemyGenerator).getSilverDragon();
 		silverDragon.onResetWeakPoints += onSDResetWeakPoints;
 		registerEventPoints(silverDragon.eventPoints);
+		oldEventPoints = new List<EventPoint>(silverDragon.eventPoints);
 		silverDragon.transform.position = silverDragonPos.position;
 		silverDragon.onInit();
 		silverDragon.showUp();

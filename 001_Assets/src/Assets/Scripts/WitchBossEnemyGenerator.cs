@@ -18,7 +18,7 @@ public class WitchBossEnemyGenerator : SimpleEnemyGenerator {
 				foreach(WBESet set in wbeSets){
 					for(int i = 0 ;i<set.repeatCount; i++){
 					
-						int pIndex = UnityEngine.Random.Range(0, set.pointers.Count-1);
+						int pIndex = UnityEngine.Random.Range(0, set.pointers.Count);
 						enemySets.Add(new WBESet{
 						              	isFake = true,
 						              	repeatCount = 1,
@@ -31,7 +31,7 @@ public class WitchBossEnemyGenerator : SimpleEnemyGenerator {
 						int pIndex2 = -1;
 						do{
 							pIndex2 = UnityEngine.Random.Range(0, set.pointers.Count);
-						}while(pIndex2==pIndex);
+						}while(pIndex2==pIndex && set.pointers.Count > 1);
 						
 						enemySets.Add(new WBESet{
 							repeatCount = 1,

@@ -50,7 +50,7 @@ public class XDFGMixRadiance : XangorDragonFireGenerator{
 			do{
 				fireIndex++;
 				p+=firePD[fireIndex].probability;
-			}while(p<rand);
+			}while(p<rand && fireIndex < firePD.Count-1);
 			
 			FireProperbility fireP= firePD[fireIndex];
 			float speed = fireP.speed;

@@ -49,7 +49,7 @@ public class XangorFire : MonoBehaviour {
 	
 	public void fly(Vector3 fromPos, Vector3 toPos, float speed){
 		transform.position = fromPos;
-		float time = toPos.magnitude / speed;
+		float time = (toPos - fromPos).magnitude / speed;
 		iTween.ScaleFrom(gameObject, Vector3.one*0.01f, time);
 		iTween.MoveTo(gameObject, iTween.Hash("position", toPos, "time",time, "oncomplete", "attack" ));
 		

@@ -648,6 +648,7 @@ public abstract class Stage : MonoBehaviour {
 			this.setCombatSystemEnabled(false);
 			iTween.Pause();
 			Time.timeScale = 0;
+			DefaultUIGestureRecognizer.sharedInstance.onTouchTapped -= this.onPauseMenuUITapped;
 			DefaultUIGestureRecognizer.sharedInstance.onTouchTapped += this.onPauseMenuUITapped;
 			pauseUI.SetActiveRecursively(true);
 		} else {

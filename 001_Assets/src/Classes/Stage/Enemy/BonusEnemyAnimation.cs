@@ -67,9 +67,10 @@ public class BonusEnemyAnimation : EnemyAnimation
 	{
 		iTween.Stop(sprite.gameObject);
 		SpriteAnimationPlayer.stop(sprite);
+		StopCoroutine("showUpAnimation");
 		
 		switch (eventName) {
-		case "showUp": StartCoroutine(showUpAnimation()); break;
+		case "showUp": StartCoroutine("showUpAnimation"); break;
 		case "warn": warnAniamtion(); break;
 		case "die": dieAnimation(); break;
 		}

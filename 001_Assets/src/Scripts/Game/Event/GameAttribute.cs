@@ -80,19 +80,19 @@ public class GameAttribute
 	public void reduceAttribute(GameAttribute attribute)
 	{
 		for (int i = 0; i < attributeIndexes.Length; i++) {
-			_attributeEntries[i] -= (attribute.getAttributeEntries()[i]);
+			getAttributeEntries()[i] -= (attribute.getAttributeEntries()[i]);
 		}
 	}
 	
 	public void addAttribute(GameAttribute attribute)
 	{
 		for (int i = 0; i < attributeIndexes.Length; i++) {
-			_attributeEntries[i] += (attribute.getAttributeEntries()[i]);
+			getAttributeEntries()[i] += (attribute.getAttributeEntries()[i]);
 		}
 	}
 	
 	public float getAttributeEntry(AttributeIndex index)
 	{
-		return _attributeEntries[(int)index];
+		return getAttributeEntries()[(int)index];
 	}
 }

@@ -7,6 +7,8 @@ public class MagicVFX : DraggingVFX
 	
 	Transform particleWrapper;
 	
+	DraggingGestureRecognizer gr;
+	
 	int spriteNameIndex = -1;
 	
 	public MagicVFX ()
@@ -45,7 +47,7 @@ public class MagicVFX : DraggingVFX
 			audioSource.loop = true;
 			audioSource.playOnAwake = false;
 						
-			DraggingGestureRecognizer gr = (DraggingGestureRecognizer)TouchEventDispacher.sharedInstance.getGestureRecognizer(gestureName);
+			gr = (DraggingGestureRecognizer)TouchEventDispacher.sharedInstance.getGestureRecognizer(gestureName);
 			
 			gr.onTouchDragged += onBladeGestureMoved;
 			gr.onRecognizingStopped += onBladeGestureStopped;
@@ -62,6 +64,15 @@ public class MagicVFX : DraggingVFX
 			
 			
 			base.onInit();
+		}
+		
+		public override void release()
+		{
+			gr.onTouchDragged -= onBladeGestureMoved;
+			gr.onRecognizingStopped -= onBladeGestureStopped;
+			UnityEngine.Object.Destroy(audioSource.gameObject);
+			
+			base.release();
 		}
 	#endregion
 		

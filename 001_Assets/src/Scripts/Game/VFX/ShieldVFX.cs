@@ -9,6 +9,8 @@ public class ShieldVFX:PropertyComponent
 		
 	ObjectPool<tk2dSprite> spritePool;
 	
+	TappingGestureRecognizer gr;
+	
 	List<tk2dSprite> sprites = new List<tk2dSprite>();
 	
 	public ShieldVFX()
@@ -33,7 +35,7 @@ public class ShieldVFX:PropertyComponent
 		
 		public override void onInit()
 		{
-			TappingGestureRecognizer gr = (TappingGestureRecognizer)TouchEventDispacher.sharedInstance.getGestureRecognizer(property.gestureName);
+			gr = (TappingGestureRecognizer)TouchEventDispacher.sharedInstance.getGestureRecognizer(property.gestureName);
 			
 			gr.onTouchTapped += onShieldTapped;
 			
@@ -42,6 +44,8 @@ public class ShieldVFX:PropertyComponent
 		
 		public override void release()
 		{
+			gr.onTouchTapped -= onShieldTapped;
+			
 			foreach(tk2dSprite s in sprites)
 			{
 				if(s != null)

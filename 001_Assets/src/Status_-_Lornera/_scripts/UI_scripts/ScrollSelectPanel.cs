@@ -262,11 +262,11 @@ public class ScrollSelectPanel : MonoBehaviour
             _selectedUnit = value;
             if (_selectedUnit!=null) {
                 _selectedUnitType = _selectedUnit.type;
-                if (selectedUnitCategory==DisplayUnit.UnitCategory.GameUnit) {
-                    owner.previewGameUnit(_selectedUnit==null? null : _selectedUnit.gameUnit);
-                }
-                updateDialog();
             }
+            if (selectedUnitCategory==DisplayUnit.UnitCategory.GameUnit) {
+                owner.previewGameUnit(_selectedUnit==null? null : _selectedUnit.gameUnit);
+            }
+            updateDialog();
 
             updateSelection();
         }
@@ -435,6 +435,14 @@ public class ScrollSelectPanel : MonoBehaviour
                 break;
             case DisplayUnit.UnitCategory.Skill:
                 player.unequipSkill(selectedUnit.skill);
+                owner.updateStatus();
+
+                updateUIAfterGUChange();
+                foreach (DisplayUnit du in displayingUnits) {
+                    if (du.equals(selectedUnit)) {
+                        selectedUnit = du;
+                    }
+                }
                 break;
         }
         Utility.playOneShot("unequip");
@@ -452,6 +460,7 @@ public class ScrollSelectPanel : MonoBehaviour
                     owner.updateStatus();
 
                     updateUIAfterGUChange();
+                    updateSelection();
                     Utility.playOneShot("equip");
                 }
                 break;

@@ -40,7 +40,7 @@ public static class TextUtils {
                     int estimatedWidth = EstimateWidth(text, start, width);
                     if (len > estimatedWidth)
                     {
-                        len = BreakLine(text, start, estimatedWidth);
+                        len = Math.Max(1, BreakLine(text, start, estimatedWidth));
                     }
                     b.Append(text, start, len);
                     start += len;

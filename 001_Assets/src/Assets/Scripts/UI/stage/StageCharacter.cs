@@ -75,6 +75,8 @@ public class StageCharacter:MonoBehaviour {
 	}
 	
 	protected void OnDestroy(){
+		Stage.onStageStart -= onStageStart;
+		if(stage.attacker != null){stage.attacker.onAttackerAttack -= onAttackerAttack;}
 	}
 	
 	public void setState(int tarState){

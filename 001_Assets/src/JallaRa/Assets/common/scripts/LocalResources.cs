@@ -26,7 +26,7 @@ public class LocalResources : MonoBehaviour {
 		}
 	}
 	
-	void onDestroy(){
+	void OnDestroy(){
 		if(_sharedInstance==this)_sharedInstance=null;
 	}
 	

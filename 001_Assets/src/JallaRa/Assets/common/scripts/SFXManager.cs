@@ -31,7 +31,7 @@ public class SFXManager : MonoBehaviour {
 		source.pitch=pitch;
 		source.clip=audioClip;
 		sources.Add(source);
-		lengths.Add(audioClip.length);
+		lengths.Add(audioClip.length/pitch);
 		startTime.Add(Time.realtimeSinceStartup);
 		source.Play();
 	}

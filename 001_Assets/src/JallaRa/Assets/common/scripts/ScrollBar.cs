@@ -283,7 +283,7 @@ public class ScrollBar : MonoBehaviour {
 	}
 	
 	void updateSlide(){
-		if(isScrolling)return;
+		if(isScrolling || Time.deltaTime == 0)return;
 		float t=(Time.time-endScrolTime)/smoothTime;
 		if(t<1){
 			smoothSpeed.x=Mathf.Lerp(scrolInitSpeed.x,0,t);

@@ -26,6 +26,7 @@ public class EndStagePanel:MonoBehaviour {
 	public float expBarLength;
 	protected float initExpRatio;
 	protected float expGainRatio;
+	protected float expMoveTo;
 	
 	protected bool isAnimating;
 	
@@ -137,7 +138,6 @@ public class EndStagePanel:MonoBehaviour {
 		
 		bool isFirst = true;
 		
-		float expMoveTo;
 		do{
 			levelUp.gameObject.active = false;
 		
@@ -192,7 +192,7 @@ public class EndStagePanel:MonoBehaviour {
 		
 		SpriteScaleAnimationPlayer.stop(expBarShadow);
 		Vector3 s = expBarShadow.scale;
-		float expMoveTo = expGainRatio % 1;
+		expMoveTo = (expMoveTo + expGainRatio) % 1;
 		if(expMoveTo == 0){expMoveTo = 1f;}
 		s.x = (1f - expMoveTo) * expBarLength;
 		expBarShadow.scale = s;

@@ -47,6 +47,7 @@ public class Mathias : StandardEnemy
 	
 	protected float chargeBallHP;
 	protected Transform chargeBall;	// 火球
+	protected WeakPoint chargeBallWeakPoint;
 	
 	protected int hpLevel;
 	protected int setIndex;
@@ -340,8 +341,8 @@ public class Mathias : StandardEnemy
 		chargeBall = mPhrayderAnimation.getChargeBallTrans();
 		
         //接下来是火球发射前确定火球也产生了一个WeakPoint，通过打击这个WeakPoint可以消灭火球
-        WeakPoint weakPoint = new WeakPoint(this, chargeBall, 0);
-        standardStage.registerEventPoints(new List<EventPoint>() { weakPoint });
+        chargeBallWeakPoint = new WeakPoint(this, chargeBall, 0);
+        standardStage.registerEventPoints(new List<EventPoint>() { chargeBallWeakPoint });
 
         chargeBallHP = getChargeBallMaxHP();
         chargeStartTime = Time.time;
@@ -401,6 +402,7 @@ public class Mathias : StandardEnemy
 
     protected void chargeBallDismiss()
     {
+        standardStage.deregisterEventPoints(new List<EventPoint>() { chargeBallWeakPoint });
         onChargeBallDismiss();
         nextAttack();
     }
