@@ -280,7 +280,7 @@ public abstract class Stage : MonoBehaviour {
         isFinished = true;
 		isWinning = false;
 		
-		grade = 10000;
+		grade = LevelStatus.NO_GRADE;
         
 		Utility.playMusic("fail", false);
 		

@@ -55,8 +55,8 @@ public class EndStagePanel:MonoBehaviour {
 		
 		levelUp.gameObject.active = false;
 		
-		bool displayFull = grade != 10000;
-		bool prevIsFirstClear = prevGrade == 10000;
+		bool displayFull = grade != LevelStatus.NO_GRADE;
+		bool prevIsFirstClear = prevGrade == LevelStatus.NO_GRADE;
 		
 		kill.text = string.Empty + killCount;
 		kill.Commit();
