@@ -28,7 +28,7 @@ public abstract class Stage : MonoBehaviour {
 	
 	public Player player;
 	
-	protected Vector3 camaraPos;
+	protected Vector3 cameraPos;
 	public int pointCount = 9;
 	public float tappingAreaSize = .4f;
 	
@@ -38,7 +38,7 @@ public abstract class Stage : MonoBehaviour {
 	
 	protected LevelSetting.LevelSettingProperty levelSetting;
 	
-	private bool isQutting = false;
+	private bool isQuitting = false;
 	protected bool isStarted = false;
 	protected bool isGameStarted = false;
 	
@@ -67,7 +67,7 @@ public abstract class Stage : MonoBehaviour {
 	protected float gameDuration = 0;
 	protected float setStartTime;
 	
-	protected bool isGeneratorPausedForAniamtion = false;
+	protected bool isGeneratorPausedForAnimation = false;
 	
 	protected float weaponStatusMax = 0;
 	protected float weaponStatus = 0;
@@ -86,11 +86,11 @@ public abstract class Stage : MonoBehaviour {
 	public abstract float pointSpaceWidth { get; }
 	
 	protected void OnApplicationQuit() {
-		isQutting = true;
+		isQuitting = true;
 	}
 	
 	protected void OnDestroy(){
-		if (isQutting) {
+		if (isQuitting) {
 			return;
 		}
 		this.release();
@@ -115,7 +115,7 @@ public abstract class Stage : MonoBehaviour {
     	if (!Debug.isDebugBuild) {
 			Destroy(winBtn);
 		}
-        camaraPos = Camera.main.transform.position;
+        cameraPos = Camera.main.transform.position;
         levelSetting = SharedData.getCurrentLevelSettings()[SharedData.selectedLevelIndex];
 		levelStatus = player.zoneStatusList[SharedData.selectedZoneIndex].levelStatusList[SharedData.selectedLevelIndex];
 		isReplay = levelStatus.isPassed;
@@ -407,7 +407,7 @@ public abstract class Stage : MonoBehaviour {
 	
 	public virtual void shakeCamera(bool isUIStatic, Vector3 magnitude, float duration) {
 		iTween.Stop(Camera.main.gameObject);
-		Camera.main.transform.position = camaraPos;
+		Camera.main.transform.position = cameraPos;
 		iTween.ShakePosition(Camera.main.gameObject, magnitude, duration);
 	}
 	
@@ -491,7 +491,7 @@ public abstract class Stage : MonoBehaviour {
 			}
 		}else if (enemyGenerator.isFinished()) {
 			winGame();
-		}else if (isGeneratorPausedForAniamtion) {
+		}else if (isGeneratorPausedForAnimation) {
 			
 			//next wave
 			stopGameDurationCounter();
@@ -555,7 +555,7 @@ public abstract class Stage : MonoBehaviour {
 	}
 	
 	public virtual void onPauseAfterSet(EnemyGenerator sender) {
-		isGeneratorPausedForAniamtion = true;
+		isGeneratorPausedForAnimation = true;
 	}
 	
 	protected virtual void onAutoPauseEnd() {
@@ -567,7 +567,7 @@ public abstract class Stage : MonoBehaviour {
 	}
 	
 	protected virtual void restartGenerator() {
-		isGeneratorPausedForAniamtion = false;
+		isGeneratorPausedForAnimation = false;
 		startGenerator();
 	}
 	
