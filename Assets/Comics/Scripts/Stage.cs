@@ -220,10 +220,10 @@ public abstract class Stage : MonoBehaviour {
 		
         stopGameDurationCounter();
 		
-        int level = SharedData.selectedZoneIndex;
+        int zoneIndex = SharedData.selectedZoneIndex;
         int levelIndex = SharedData.selectedLevelIndex;
 
-		print ("level pass:" + level + " " + levelIndex);
+		print ("level pass:" + zoneIndex + " " + levelIndex);
 		
 		bool shouldSave = false;
 		
@@ -238,7 +238,7 @@ public abstract class Stage : MonoBehaviour {
 		if (shouldSave) {
 			levelStatus.bestGameDuration = getGameDuration();
 			
-			FlurryController.LogEvent("Best Game Duration Stage:" + level + " Level:" + levelIndex, "duration", "" + getGameDuration());
+			FlurryController.LogEvent("Best Game Duration Stage:" + zoneIndex + " Level:" + levelIndex, "duration", "" + getGameDuration());
 		}
 		
 		prevGrade = levelStatus.grade;
@@ -264,7 +264,7 @@ public abstract class Stage : MonoBehaviour {
 		SharedData.savePlayer(player);
 		
 		levelStatus.winCount ++;
-		FlurryController.LogEvent("Win Stage:" + level + " Level:" + levelIndex, "win count",  "" + levelStatus.winCount);
+		FlurryController.LogEvent("Win Stage:" + zoneIndex + " Level:" + levelIndex, "win count",  "" + levelStatus.winCount);
 		
 		if (! isReplay && stageStory != null && stageStory.stageWinScripts != null && stageStory.stageWinScripts.Count > 0) {
 			StageScriptDialog.onScriptFinish += this.onWinScriptFinish;
@@ -284,11 +284,11 @@ public abstract class Stage : MonoBehaviour {
         
 		Utility.playMusic("fail", false);
 		
-        int level = SharedData.selectedZoneIndex;
+        int zoneIndex = SharedData.selectedZoneIndex;
         int levelIndex = SharedData.selectedLevelIndex;
 		
 		levelStatus.loseCount ++;
-		FlurryController.LogEvent("Lose Stage:" + level + " Level:" + levelIndex, "lose count",  "" + levelStatus.loseCount);
+		FlurryController.LogEvent("Lose Stage:" + zoneIndex + " Level:" + levelIndex, "lose count",  "" + levelStatus.loseCount);
 		
 		if (! isReplay && stageStory != null && stageStory.stageLoseScripts != null && stageStory.stageLoseScripts.Count > 0) {
 			StageScriptDialog.onScriptFinish += this.onLoseScriptFinish;
