@@ -275,14 +275,14 @@ public class StandardStage : Stage
     }
     protected void updatePlayerArmor()
     {
-        float maxHp = player.maxArmor;
+        float maxArmor = player.maxArmor;
         if (player.prevArmor < player.getCurrentArmor())
         {
-            playerArmorBarIndicator.setIndex(player.getCurrentArmor() / maxHp);
+            playerArmorBarIndicator.setIndex(player.getCurrentArmor() / maxArmor);
         }
         else
         {
-            playerArmorBarIndicator.setIndexAnimated(player.prevArmor / maxHp, player.getCurrentArmor() / maxHp);
+            playerArmorBarIndicator.setIndexAnimated(player.prevArmor / maxArmor, player.getCurrentArmor() / maxArmor);
         }
     }
     protected override void onPlayerStatusStart(Player sender, PlayerStatus status)
