@@ -47,8 +47,8 @@ public class SkillButton:MonoBehaviour{
 		amountLabel.Commit();
 	}
 	
-	public void updateCD(float radio){
-		cd.scale = new Vector3(cd.scale.x, (cdHeight * radio), 1);
+	public void updateCD(float ratio){
+		cd.scale = new Vector3(cd.scale.x, (cdHeight * ratio), 1);
 	}
 	
 	public void setUIEnable(bool isEnable){
