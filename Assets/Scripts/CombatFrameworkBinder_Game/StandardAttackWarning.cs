@@ -11,7 +11,7 @@ public class StandardAttackWarning : MonoBehaviour
 
     void Start()
     {
-        float f = 10;
+        float fps = 10;
         foreach (tk2dSprite sprite in sprites)
         { 
             SpriteAnimationPlayer.create(sprite,
@@ -20,9 +20,9 @@ public class StandardAttackWarning : MonoBehaviour
                 isLoop = true,
                 frames = new List<SpriteAnimationFrame>()
                 {
-                    new SpriteAnimationFrame(){ time = 0f/f, color=new Color(1,0,0,1) },
-                    new SpriteAnimationFrame(){ time = 1f/f, color=new Color(1,1,0,1) },
-                    new SpriteAnimationFrame(){ time = 2f/f, color=new Color(1,1,0,1) },
+                    new SpriteAnimationFrame(){ time = 0f/fps, color=new Color(1,0,0,1) },
+                    new SpriteAnimationFrame(){ time = 1f/fps, color=new Color(1,1,0,1) },
+                    new SpriteAnimationFrame(){ time = 2f/fps, color=new Color(1,1,0,1) },
                 }
             });
         }

@@ -341,8 +341,8 @@ public class StandardEnemyAnimation : EnemyAnimation
 
                 // Play sound if there is sound configured                
                 if (eventAnimation.sfxName != null) {
-                    float randomOffset = UnityEngine.Random.value + 0.5f;
-                    Utility.playOneShotWithPitch(eventAnimation.sfxName,randomOffset);
+                    float pitch = UnityEngine.Random.value + 0.5f;
+                    Utility.playOneShotWithPitch(eventAnimation.sfxName,pitch);
                 }
 
                 foreach (SpriteAnimation spriteAnimation in eventAnimation.spriteAnimations)
