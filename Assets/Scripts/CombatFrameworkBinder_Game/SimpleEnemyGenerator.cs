@@ -329,9 +329,7 @@ public class SimpleEnemyGenerator : EnemyGenerator
 
         Transform point = freeHoles[index];
 
-        index = stage.points.IndexOf(point);
-
-        return index;
+        return stage.points.IndexOf(point);
     }
 
     protected virtual Enemy generateEnemyToStage(EnemySpawn selectedSpawn, int index)
