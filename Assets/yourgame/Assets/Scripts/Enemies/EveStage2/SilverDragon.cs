@@ -82,15 +82,15 @@ public class SilverDragon : StandardEnemy
         for (int i = 0; i < bodyPartTotalCount; i++)
         {
             GameObject obj = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("SilverDragonBodyPart"));
-            SilverDragonBodyPart lo = obj.GetComponent<SilverDragonBodyPart>() as SilverDragonBodyPart;
+            SilverDragonBodyPart bodyPart = obj.GetComponent<SilverDragonBodyPart>();
 
-            lo.transform.parent = transform;
-            lo.transform.localPosition = new Vector3(pos.x, pos.y, zOrder);
+            bodyPart.transform.parent = transform;
+            bodyPart.transform.localPosition = new Vector3(pos.x, pos.y, zOrder);
             pos += offset;
 			
 			zOrder += 0.001f;
 
-            bodyParts.Add(lo);
+            bodyParts.Add(bodyPart);
         }
 		
 		isWavingBody = true;
@@ -111,9 +111,9 @@ public class SilverDragon : StandardEnemy
 	{
 		base.showUp ();
 		
-        foreach (SilverDragonBodyPart lo in bodyParts)
+        foreach (SilverDragonBodyPart bodyPart in bodyParts)
         {
-            lo.reset();
+            bodyPart.reset();
         }
 		roundEnd = false;
 		
