@@ -127,9 +127,9 @@ public class SilverDragon : StandardEnemy
 		
         for (int i = 0; i < bodyParts.Count; i++)
         {
-            float phase = waveMagnitude * Mathf.Sin(i * wavePhaseInterval + wavePhase);
+            float waveOffset = waveMagnitude * Mathf.Sin(i * wavePhaseInterval + wavePhase);
             Vector3 pos = bodyParts[i].transform.localPosition;
-            bodyParts[i].transform.localPosition = new Vector3(pos.x, phase	+ bodyHeadContactPos.y , pos.z);
+            bodyParts[i].transform.localPosition = new Vector3(pos.x, waveOffset	+ bodyHeadContactPos.y , pos.z);
         }
     }
 
@@ -157,21 +157,21 @@ public class SilverDragon : StandardEnemy
 			List<float> pd = property.weakPointPD;
 			
 			float sumP = 0;
-			int index = 0;
+			int weakPointCount = 0;
 			for (int i = 0; i < pd.Count; i++)
 			{
 				sumP += pd[i];
 				if (p < sumP)
 				{
-					index = i + 1;
+					weakPointCount = i + 1;
 					break;
 				}
 			}
 			
-			if (index > 0)
+			if (weakPointCount > 0)
 			{
-				missCount += index;
-				for (int i = 0; i < index; i++)
+				missCount += weakPointCount;
+				for (int i = 0; i < weakPointCount; i++)
 				{
 					Transform trans = bodyPart.chooseAWeakPoint();
 					weakPointTrans.Add(trans);
@@ -212,10 +212,10 @@ public class SilverDragon : StandardEnemy
 		}
 	}
 	
-	protected virtual List<FeedbackPoint> createFeedbackPoints(List<Transform> weakPointTrans)
+	protected virtual List<FeedbackPoint> createFeedbackPoints(List<Transform> feedbackPointTrans)
 	{
 		List<FeedbackPoint> ret = new List<FeedbackPoint>();
-		foreach (Transform trans in weakPointTrans)
+		foreach (Transform trans in feedbackPointTrans)
 		{
 			FeedbackPoint ep = new FeedbackPoint(this, trans, 0);
 			ret.Add(ep);
@@ -324,7 +324,7 @@ public class SilverDragon : StandardEnemy
         if (onEnemyDead != null)
             onEnemyDead(this);
 
-        float length = 6;
-        iTween.MoveTo(gameObject, iTween.Hash("position", headPos, "time", (headPos.x - transform.position.x) / length, "easetype", iTween.EaseType.linear, "oncomplete", "onDie"));
+        float returnSpeed = 6;
+        iTween.MoveTo(gameObject, iTween.Hash("position", headPos, "time", (headPos.x - transform.position.x) / returnSpeed, "easetype", iTween.EaseType.linear, "oncomplete", "onDie"));
     }
 }
