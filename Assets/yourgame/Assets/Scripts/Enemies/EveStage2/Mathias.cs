@@ -281,7 +281,7 @@ public class Mathias : StandardEnemy
     protected IEnumerator creepsAttackAnimation()
     {
         MHPState hpState = currentHPState();
-        float floatingEnemyGeneratingInterval = hpState.floatingEnemyGeneratingDuration / (float)hpState.floatingEnemyCount;
+        float floatingEnemyGeneratingInterval = hpState.floatingEnemyGeneratingDuration / hpState.floatingEnemyCount;
 
         string eventName = isSlidingLeft ? "slide_left" : "slide_right";
         enemyAnimation.receiveEvent(eventName); // Mathias开始左移或右移
@@ -313,7 +313,7 @@ public class Mathias : StandardEnemy
         nextAttack();
     }
 
-    // MathiasEnemyAnimation.jsc里的slide_left是匹配的
+    // MathiasEnemyAnimation.cs里的slide_left是匹配的
     public float getTotalSlidingDuration()
     {
         return currentHPState().floatingEnemyGeneratingDuration + floatingEnemyDelay + enemyAnimation.eventAnimationLength("slide_left_end") * 2;
@@ -334,11 +334,11 @@ public class Mathias : StandardEnemy
 
     protected void chargeAttack()
     {
-        MathiasEnemyAnimation mPhrayderAnimation = (MathiasEnemyAnimation)enemyAnimation;
-        mPhrayderAnimation.chargeDuration = currentHPState().chargeDuration;
-		mPhrayderAnimation.receiveEvent("charge"); // 需要确保这个事件的复杂程度低于chargeAttack这个事件，因为它会被chargeAttack影响
+        MathiasEnemyAnimation mathiasAnimation = (MathiasEnemyAnimation)enemyAnimation;
+        mathiasAnimation.chargeDuration = currentHPState().chargeDuration;
+		mathiasAnimation.receiveEvent("charge"); // 需要确保这个事件的复杂程度低于chargeAttack这个事件，因为它会被chargeAttack影响
 		
-		chargeBall = mPhrayderAnimation.getChargeBallTrans();
+		chargeBall = mathiasAnimation.getChargeBallTrans();
 		
         //接下来是火球发射前确定火球也产生了一个WeakPoint，通过打击这个WeakPoint可以消灭火球
         chargeBallWeakPoint = new WeakPoint(this, chargeBall, 0);
