@@ -50,7 +50,7 @@ public class ScrollSelectPanel : MonoBehaviour
 
 // buy
     public BuyPanel buyPanel;
-    protected DisplayUnit broughtItem;
+    protected DisplayUnit boughtItem;
 
 // unit slot select
     protected HitTestObject cancelSelectUnitSlotBtn;
@@ -179,12 +179,12 @@ public class ScrollSelectPanel : MonoBehaviour
 
         switch(targetHTO.name) {
             case "scroll arrow left":
-                if (scrollBar.getScrollState() == 0) {
+                if (scrollBar.getScrollState() == ScrollBar.ScrollState_None) {
                     scrollBar.setTargetScrollPosAnimated(scrollBar.localContentPos() + Vector3.right * scrollBar.frame.width, true);
                 }
                 break;
             case "scroll arrow right":
-                if (scrollBar.getScrollState() == 0) {
+                if (scrollBar.getScrollState() == ScrollBar.ScrollState_None) {
                     scrollBar.setTargetScrollPosAnimated(scrollBar.localContentPos() + Vector3.left * scrollBar.frame.width, true);
                 }
                 break;
@@ -388,10 +388,10 @@ public class ScrollSelectPanel : MonoBehaviour
                 return;
             }
             else {
-                broughtItem = selectedUnit;
+                boughtItem = selectedUnit;
                 selectedUnit = null;
 
-                if (player.level >= broughtItem.getRequiredLevel()) {
+                if (player.level >= boughtItem.getRequiredLevel()) {
                     dialog.showDialog(string.Empty, "Equip now?");
                     dialog.onDialogButtonTapped += onAskEquipDialogTapped;
                 }
@@ -413,7 +413,7 @@ public class ScrollSelectPanel : MonoBehaviour
         owner.setUIEnabled(true);
             
         if (index == 1) {
-            selectedUnit = broughtItem;
+            selectedUnit = boughtItem;
             equipCurrentItem();
         }
     }
@@ -694,8 +694,8 @@ public class ScrollSelectPanel : MonoBehaviour
 
     protected void updateDisplayUnitTypeButton() {
         for (int i=0; i<gameUnitTypeButtons.Count; i++) {
-            bool isStarred = (i==DisplayUnit.unitTypes.IndexOf(selectedUnitType));
-            gameUnitTypeButtons[i].enabled = (!isStarred);
+            bool isSelectedType = (i==DisplayUnit.unitTypes.IndexOf(selectedUnitType));
+            gameUnitTypeButtons[i].enabled = (!isSelectedType);
         }
     }
 
@@ -979,7 +979,7 @@ public class ScrollSelectPanel : MonoBehaviour
 
     private void updateEquipment() {
         tk2dSprite[] icons = equipmentPanel.itemIcons;
-        for (int i=0;i<4;i++) {
+        for (int i=0;i<Player.slotCount;i++) {
             GameUnit gameUnit = player.equipedGameUnits[i];
             if (gameUnit == null) {
                 icons[i].gameObject.SetActiveRecursively(false);
@@ -991,7 +991,7 @@ public class ScrollSelectPanel : MonoBehaviour
         }
         icons = equipmentPanel.skillIcons;
         tk2dTextMesh[] amounts = equipmentPanel.skillAmounts;
-        for (int i=0;i<3;i++) {
+        for (int i=0;i<Player.skillSlotCount;i++) {
             Skill skill = player.getEquipedSkillAt(i);
             if (skill == null) {
                 icons[i].gameObject.SetActiveRecursively(false);
