@@ -200,7 +200,7 @@ public class ScrollBar : MonoBehaviour {
 	public Vector3 toLocalPos(Vector3 pos){
 		return pos-new Vector3(_frame.x,_frame.y,0);
 	}
-	public Vector3 toTransfromPos(Vector3 pos){
+	public Vector3 toTransformPos(Vector3 pos){
 		return pos+new Vector3(_frame.x,_frame.y,0);
 	}
 	
@@ -211,7 +211,7 @@ public class ScrollBar : MonoBehaviour {
 
 	public void setTargetScrollPosAnimated(Vector3 pos,bool animated){
 		scrollState=ScrollState_Animate;
-		pos=toTransfromPos(pos);
+		pos=toTransformPos(pos);
 		pos.z=0;
 		targetScrollBarPos=boundScrollBarPos(pos);
 		smoothSpeed=Vector3.zero;
@@ -270,24 +270,24 @@ public class ScrollBar : MonoBehaviour {
 	}
 	
 	bool isScrolling;
-	float endScrolTime;
-	Vector3 scrolInitSpeed;
+	float endScrollTime;
+	Vector3 scrollInitSpeed;
 	public void endScrolling(Vector3 speed){
 		if(!enabled)return;
 		speed.z=0;
 		speed=fixFlip(speed);
 		if(scrollState!=ScrollState_Slide)return;
 		isScrolling=false;
-		smoothSpeed=scrolInitSpeed=speed;
-		endScrolTime=Time.time;
+		smoothSpeed=scrollInitSpeed=speed;
+		endScrollTime=Time.time;
 	}
 	
 	void updateSlide(){
 		if(isScrolling || Time.deltaTime == 0)return;
-		float t=(Time.time-endScrolTime)/smoothTime;
+		float t=(Time.time-endScrollTime)/smoothTime;
 		if(t<1){
-			smoothSpeed.x=Mathf.Lerp(scrolInitSpeed.x,0,t);
-			smoothSpeed.y=Mathf.Lerp(scrolInitSpeed.y,0,t);
+			smoothSpeed.x=Mathf.Lerp(scrollInitSpeed.x,0,t);
+			smoothSpeed.y=Mathf.Lerp(scrollInitSpeed.y,0,t);
 			Vector3 oldPos=contentLocalPosition;
 			contentLocalPosition+=smoothSpeed*Time.deltaTime;
 			contentLocalPosition=boundScrollBarPos(contentLocalPosition);
@@ -320,7 +320,7 @@ public class ScrollBar : MonoBehaviour {
 		Vector3 nearestSPLocalPos=findNearestSnapPoint(contentLocalPosition);
 		
 		// output passes to animateScrollBarTo must be in transformPos
-		snappingPoint=toTransfromPos(nearestSPLocalPos);
+		snappingPoint=toTransformPos(nearestSPLocalPos);
 		
 		Vector3 distance=snappingPoint-contentLocalPosition;
 		if(distance.magnitude>snapDistantThreshold){
@@ -353,7 +353,7 @@ public class ScrollBar : MonoBehaviour {
 		Vector3 nearestSP=Vector3.zero;
 		float nearestSPDistance=-1;
 		foreach(Vector3 p in snapPoints){
-			float dist=Vector3.Distance(toTransfromPos(p),tarPoint);
+			float dist=Vector3.Distance(toTransformPos(p),tarPoint);
 			if(nearestSPDistance<0 || dist<nearestSPDistance){
 				nearestSP=p;
 				nearestSPDistance=dist;
@@ -365,7 +365,7 @@ public class ScrollBar : MonoBehaviour {
 	public int findNearestSnapPointIndex(){
 		Vector3 nearestSPLocalPos=findNearestSnapPoint(contentLocalPosition);
 		// only check if content is near a snaping point, or less confusing to users
-		if(Vector3.Distance(toTransfromPos(nearestSPLocalPos),contentLocalPosition)>snapDistantThreshold){
+		if(Vector3.Distance(toTransformPos(nearestSPLocalPos),contentLocalPosition)>snapDistantThreshold){
 			return -1;
 		}
 		return snapPoints.IndexOf(nearestSPLocalPos);
