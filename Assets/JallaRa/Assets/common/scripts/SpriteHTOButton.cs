@@ -5,7 +5,7 @@ public class SpriteHTOButton : HTOButton {
 	public const int DisplayMode_Normal=0;
 	public const int DisplayMode_Disabled=1;
 	public const int DisplayMode_Pressed=2;
-	private int displayMode=0;
+	private int displayMode=DisplayMode_Normal;
 	
 	public tk2dSprite sprite;
 	public string[] spriteNames;// 0=normal,1=disabled,2=pressed
