@@ -6,7 +6,7 @@ public class StartScene : MonoBehaviour {
 	public string firstScene;
 	public BarIndicator loadingBar;
 	
-	private DownloadAsset ds;
+	private DownloadAsset downloadAsset;
 	
 	
 	private Dialog _dialog;
@@ -24,16 +24,16 @@ public class StartScene : MonoBehaviour {
 	private void Start(){
 		DownloadAsset.onRequestDownload += onRequestDownload;
 		DownloadAsset.onFail += onFail;
-		ds = DownloadAsset.sharedInstance;
+		downloadAsset = DownloadAsset.sharedInstance;
 		loadingBar.setIndex(0);
 	}
 	
 	bool isStarted = false;
 	private void Update(){
 		if(!isStarted){
-			if(!ds.isFinished){
-				if(ds.loadingIndexMax!=0){
-					loadingBar.setIndex(ds.loadingIndex/ds.loadingIndexMax);
+			if(!downloadAsset.isFinished){
+				if(downloadAsset.loadingIndexMax!=0){
+					loadingBar.setIndex(downloadAsset.loadingIndex/downloadAsset.loadingIndexMax);
 				}
 			}else{
 				isStarted = true;
