@@ -16,16 +16,16 @@ public class DestorySelf : MonoBehaviour {
 		if(delay > 0f)
 			StartCoroutine(delayDestroy());
 		else
-			destory();
+			destroy();
 	}
 	
 	IEnumerator delayDestroy()
 	{
 		yield return new WaitForSeconds(delay);
-		destory();
+		destroy();
 	}
 	
-	void destory()
+	void destroy()
 	{
 		switch(destroyType){
 		case DestroyType.DT_GameObject:

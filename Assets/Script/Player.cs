@@ -53,7 +53,7 @@ public class Player {
 	public Player( CareerIndex career ) {
 		this.career = career;
 		List<List<int>> emptyInBag = new List<List<int>>() { new List<int>(),new List<int>(),new List<int>(),new List<int>() };
-		List<int> empthEquiped = new List<int>(){ -1, -1, -1, -1 };
+		List<int> emptyEquiped = new List<int>(){ -1, -1, -1, -1 };
 
 		inBagGameUnitLists = new List<List<GameUnit>>();
 		for( int i = 0 ; i < emptyInBag.Count ; i++ ) {
@@ -70,7 +70,7 @@ public class Player {
 			inBagGameUnitLists.Add( units );
 		}
 
-		List<GameUnitDef> slotDefs = GameUnitConstant.sharedInstance.getGameUnitDefs( empthEquiped );
+		List<GameUnitDef> slotDefs = GameUnitConstant.sharedInstance.getGameUnitDefs( emptyEquiped );
 		equipedGameUnits = new List<GameUnit>();
 		for( int i = 0 ; i < slotCount ; i++ ) {
 			GameUnit unit = null;

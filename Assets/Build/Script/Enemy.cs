@@ -5,7 +5,7 @@ using UnityEngine;
 
 public abstract class Enemy : PropertyComponent {
 	
-	public const float weakPointPiority = 0.0f;
+	public const float weakPointPriority = 0.0f;
 	
 	public static OnEnemyHPUpdate onEnemyHPUpdate;
 	public static OnEnemyDead onEnemyDead;
@@ -137,7 +137,7 @@ public abstract class Enemy : PropertyComponent {
 		List<WeakPoint> list = new List<WeakPoint>();
 		
 		foreach (Transform trans in weakPointTrans) {
-			WeakPoint weakPoint = new WeakPoint(this, trans, weakPointPiority);
+			WeakPoint weakPoint = new WeakPoint(this, trans, weakPointPriority);
 			list.Add(weakPoint);
 		}
 		
