@@ -29,14 +29,14 @@ public class Dialog : MonoBehaviour{
 	public HTOButton[] otherButtons;
 	
 	protected Vector3 yesBtnPos;
-	protected Vector3 yesBtnPos2;
+	protected Vector3 yesBtnCenterPos;
 	
 	protected void Awake()
 	{
 		DefaultUIGestureRecognizer.sharedInstance.onTouchTapped += onUITapped;
 		yesBtnPos = yesButton.transform.localPosition;
-		yesBtnPos2 = yesBtnPos;
-		yesBtnPos2.x = 0f;
+		yesBtnCenterPos = yesBtnPos;
+		yesBtnCenterPos.x = 0f;
 	}
 	
 	protected void Start()
@@ -78,7 +78,7 @@ public class Dialog : MonoBehaviour{
 	public void hideNoButton()
 	{
 		noButton.gameObject.SetActiveRecursively(false);
-		yesButton.transform.localPosition = yesBtnPos2;
+		yesButton.transform.localPosition = yesBtnCenterPos;
 	}
 	
 	private int selectedIndex = -1;

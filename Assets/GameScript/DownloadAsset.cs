@@ -86,9 +86,9 @@ public class DownloadAsset : MonoBehaviour{
 		XmlSerializer settingSerializer = new XmlSerializer(typeof(DLCSettings));
 		ASCIIEncoding encoding = new ASCIIEncoding ();
 		byte[] data = encoding.GetBytes (downloadAssetSettingsXMLString);
-		MemoryStream registeredPlayersStream = new MemoryStream (data);
+		MemoryStream settingsStream = new MemoryStream (data);
 		
-		settings = (DLCSettings)settingSerializer.Deserialize(registeredPlayersStream);
+		settings = (DLCSettings)settingSerializer.Deserialize(settingsStream);
 		
 		Debug.Log("Before Load Download Object "+SystemInfo.systemMemorySize);
 		

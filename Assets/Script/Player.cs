@@ -99,8 +99,8 @@ public class Player {
 		resetDefaultConsumable();
 
 		// The default weapon skill must be equiped by default.
-		int weaponId = getSkillIndexWithId( "Zap0" );
-		equipedSkillIndexes.Add(weaponId);
+		int weaponIndex = getSkillIndexWithId( "Zap0" );
+		equipedSkillIndexes.Add(weaponIndex);
 		// default, empty an other two slots
 		equipedSkillIndexes.Add( -1 );
 		equipedSkillIndexes.Add( -1 );
@@ -468,8 +468,8 @@ public class Player {
 	public static OnPlayerStatusStop onPlayerStatusStop;
 
 	protected void updateStatus( float deltaTime ) {
-		List<PlayerStatus> toBeCopied = new List<PlayerStatus>( statusList );
-		foreach( var status in toBeCopied ) {
+		List<PlayerStatus> statusListCopy = new List<PlayerStatus>( statusList );
+		foreach( var status in statusListCopy ) {
 			if( statusList.Contains( status ) ) {
 				status.onUpdate( deltaTime );
 			}

@@ -81,9 +81,9 @@ public class SaveVersion1_TypeMap {
 	}
 	public static List<SaveVersion1.Skill> getAvailableSkills( SaveVersion1.Player player ) {
 		CareerIndex career = (CareerIndex)player.career;
-		List<Skill> skillConstant = SkillConstant.sharedInstance.getSkillsForCareer( career );
+		List<Skill> careerSkills = SkillConstant.sharedInstance.getSkillsForCareer( career );
 		List<SaveVersion1.Skill> skills = new List<SaveVersion1.Skill>();
-		foreach( var skill in skillConstant ) {
+		foreach( var skill in careerSkills ) {
 			skills.Add( new SaveVersion1.Skill{ id = skill.id } );
 		}
 		
