@@ -47,7 +47,7 @@ public class EnergyGenerator {
 		}
 		long now = DateTime.Now.Ticks;
 
-		return (int)Mathf.Clamp( (float)((energyGeneratingRate - now + lastGeneratingTime)/10000000l ), 0f, 1000000000f );
+		return (int)Mathf.Clamp( (float)((energyGeneratingRate - now + lastGeneratingTime)/TimeSpan.TicksPerSecond ), 0f, 1000000000f );
 	}
 
 	public void update() {

@@ -123,7 +123,7 @@ public class Player {
 
 	public void resetDefaultConsumable() {
 		int zapIndex = getSkillIndexWithId("Zap0");
-		availableSkills[zapIndex].amount = 5;
+		availableSkills[zapIndex].amount = defaultSkillCount;
 	}
 
 	public void init() {

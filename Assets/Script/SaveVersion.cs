@@ -87,7 +87,7 @@ public class SaveVersion1_TypeMap {
 			skills.Add( new SaveVersion1.Skill{ id = skill.id } );
 		}
 		
-		skills[0].amount = 5;
+		skills[0].amount = SaveVersion1.Player.defaultSkillCount;
 
 		return skills;
 	}

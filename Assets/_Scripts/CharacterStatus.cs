@@ -147,7 +147,7 @@ public class CharacterStatus : MonoBehaviour
 	{
 		switch(index) {
 		case 0:
-			displayPanel(0);
+			displayPanel(PanelMode_Status);
 			previewGameUnit(null);
 			break;
 			
@@ -172,7 +172,7 @@ public class CharacterStatus : MonoBehaviour
 		panels[panelMode].SetActiveRecursively(false);
 		panels[mode].SetActiveRecursively(true);
 		
-		if (mode == 1 && panelMode == 0) {
+		if (mode == PanelMode_Manage && panelMode == PanelMode_Status) {
 			updateTagButton(1);
 		}
 		
@@ -255,7 +255,7 @@ public class CharacterStatus : MonoBehaviour
 			p.money += s.skillDefProperty.purchasePackageDefs[0].price;
 		}
 		
-		managePanel = panels[1].GetComponent<ScrollSelectPanel>();
+		managePanel = panels[PanelMode_Manage].GetComponent<ScrollSelectPanel>();
 		
 		setUIEnabled(false);
 		

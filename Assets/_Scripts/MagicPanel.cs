@@ -82,7 +82,7 @@ public class MagicPanel : MonoBehaviour
 		switch (targetHTO.name) {
 		case "back btn":
 			Debug.Log("scroll select back");
-			owner.displayPanel(0);
+			owner.displayPanel(CharacterStatus.PanelMode_Status);
 			break;
 		}
 	}
@@ -112,7 +112,7 @@ public class MagicPanel : MonoBehaviour
 		
 		selectedSkill = player.getEquipedSkillAt(index);
 		
-		owner.displayPanel(2);
+		owner.displayPanel(CharacterStatus.PanelMode_Skill);
 		
 		return true;
 	}
@@ -156,9 +156,7 @@ public class MagicPanel : MonoBehaviour
 	{
 		tk2dSprite[] skillIcons = equipmentPanel.skillIcons;
 		
-		const int maxSkillAmount = 3;
-		
-		for (int i = 0; i < maxSkillAmount; i++) {
+		for (int i = 0; i < Player.skillSlotCount; i++) {
 			Skill skill = player.getEquipedSkillAt(i);
 			
 			if (skill == null) {
