@@ -190,8 +190,7 @@ public class DownloadAsset : MonoBehaviour{
 	private IEnumerator _loadBundleInfoWithVersion(int infoVersion)
 	{
 		if(infoVersion == -1) {
-			string errorMessage = string.Format("Fail to restore bundle info version");
-			handleError(errorMessage);
+			handleError("Fail to restore bundle info version");
 		}
 		
 		Debug.Log("settings.bundleInfoURL: " + settings.bundleInfoURL);

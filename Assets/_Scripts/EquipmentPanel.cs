@@ -14,8 +14,7 @@ public class EquipmentPanel : MonoBehaviour
 	// Use this for initialization
 	protected void Start ()
 	{
-		CharacterStatus owner = CharacterStatus.sharedInstance;
-		owner.onUIEnabledChange += setUIEnabled;
+		CharacterStatus.sharedInstance.onUIEnabledChange += setUIEnabled;
 		
 		btns = GetComponentsInChildren<HTOButton>(true);
 	}

@@ -24,10 +24,7 @@ public class GameUnitConstant : PropertyComponent {
 	{
 		get {
 			if (_sharedInstance == null) {
-				PropertyComponentLoader loader = new PropertyComponentLoader("GameUnitConstant");
-				List<PropertyComponent> list = loader.load();
-				
-				_sharedInstance = (GameUnitConstant) list[0];
+				_sharedInstance = (GameUnitConstant) new PropertyComponentLoader("GameUnitConstant").load()[0];
 				
 				GC.Collect();
 			}
