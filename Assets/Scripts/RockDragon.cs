@@ -93,9 +93,9 @@ public class RockDragon : StandardEnemy {
 		}
 		
 		if(incompleteParts.Count == 1){
-			var loanePart = incompleteParts[0] ;
-			if(!loanePart.getHighLighted() ){
-				loanePart.setHighLighted(true);
+			var lonePart = incompleteParts[0] ;
+			if(!lonePart.getHighLighted() ){
+				lonePart.setHighLighted(true);
 			}
 			return;
 		}

@@ -15,10 +15,10 @@ public class ShadowBoss : BlockingEnemy {
 	public override void showUp(){
 		base.showUp();
 		stopAttacking();
-		StartCoroutine(showUpAniamtion());
+		StartCoroutine(showUpAnimation());
 	}
 
-	protected IEnumerator showUpAniamtion(){
+	protected IEnumerator showUpAnimation(){
 		yield return new WaitForSeconds(enemyAnimation.eventAnimationLength("showUp"));
 		setIsBlocking(true);
 	}

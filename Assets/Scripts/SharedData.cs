@@ -209,8 +209,8 @@ public class SharedData
 	
 	public static string getLevelFileName()
 	{
-		string zonePerfix = zoneSettings[selectedZoneIndex].prefix;
-		return "Level_" + zonePerfix + "_" + selectedLevelIndex;
+		string zonePrefix = zoneSettings[selectedZoneIndex].prefix;
+		return "Level_" + zonePrefix + "_" + selectedLevelIndex;
 	}
 	
 	public static List<CharacterSetting.CharacterSettingProperty> characterSettings
@@ -256,8 +256,8 @@ public class SharedData
 			if (_levelSettingsList == null) {
 				_levelSettingsList = new List<List<LevelSetting.LevelSettingProperty>>();
 				for (int i = 0; i < zoneCount; ++i) {
-					string zonePerfix = zoneSettings[i].prefix;
-					PropertyComponentLoader loader = new PropertyComponentLoader("Zone_" + zonePerfix);
+					string zonePrefix = zoneSettings[i].prefix;
+					PropertyComponentLoader loader = new PropertyComponentLoader("Zone_" + zonePrefix);
 					List<PropertyComponent> list = loader.load();
 					List<LevelSetting.LevelSettingProperty> zoneLevelSettings = new List<LevelSetting.LevelSettingProperty>();
 					foreach (PropertyComponent d in list) {

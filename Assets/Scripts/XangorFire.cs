@@ -61,10 +61,10 @@ public class XangorFire : MonoBehaviour {
 		if(onAttack != null){
 			onAttack(this);
 		}			
-		StartCoroutine(attackAniamation());
+		StartCoroutine(attackAnimation());
 	}
 	
-	protected IEnumerator attackAniamation(){
+	protected IEnumerator attackAnimation(){
 		TK2DUtility.sharedInstance.changeSprite(sprite, def.attackSpriteName);
 		sprite.scale = new Vector3(2,2,1);
 		yield return new WaitForSeconds(0.15f);
@@ -72,10 +72,10 @@ public class XangorFire : MonoBehaviour {
 	}
 	
 	public void die(){
-		StartCoroutine(dieAniamation());
+		StartCoroutine(dieAnimation());
 	}
 	
-	protected IEnumerator dieAniamation(){
+	protected IEnumerator dieAnimation(){
 		TK2DUtility.sharedInstance.changeSprite(sprite, def.dieSpriteName);
 		yield return new WaitForSeconds(0.15f);
 		dismiss();
