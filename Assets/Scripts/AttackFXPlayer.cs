@@ -16,15 +16,15 @@ public class AttackFXPlayer : MonoBehaviour {
 	
 	public virtual void Emit(AttackHitEnemyArg arg)
 	{
-		GameObject gameObject = new GameObject();
+		GameObject container = new GameObject();
 		GameObject animationClone = (GameObject)Instantiate(animationPlayer);
-		animationClone.transform.parent = gameObject.transform;
+		animationClone.transform.parent = container.transform;
 		animationClone.transform.position = Vector3.zero;
-		gameObject.transform.position = animationPlayer.transform.position;
+		container.transform.position = animationPlayer.transform.position;
 		
 		float clipTime = animationClone.animation.clip.length;
 		animationClone.animation.Play();
-		StartCoroutine(delayDestroyGO(clipTime, gameObject));
+		StartCoroutine(delayDestroyGO(clipTime, container));
 	}
 	
 	public IEnumerator delayDestroyGO(float duration, GameObject go)

@@ -265,15 +265,15 @@ public class LevelMap : MonoBehaviour
         dialog.otherMessages[0].text = string.Empty + setting.energyCost;
         dialog.otherMessages[0].Commit();
 
-        GameObject dg = dialog.transform.Find("grade").gameObject;
+        GameObject gradeObject = dialog.transform.Find("grade").gameObject;
 
         if (status.grade == 10000)
         {
-            TK2DUtility.sharedInstance.changeSprite(dg.GetComponent<tk2dSprite>(), "areamap_ui_6");
+            TK2DUtility.sharedInstance.changeSprite(gradeObject.GetComponent<tk2dSprite>(), "areamap_ui_6");
         }
         else
         {
-            TK2DUtility.sharedInstance.changeSprite(dg.GetComponent<tk2dSprite>(), LevelStatus.gradeSpriteNames[status.grade]);
+            TK2DUtility.sharedInstance.changeSprite(gradeObject.GetComponent<tk2dSprite>(), LevelStatus.gradeSpriteNames[status.grade]);
         }
     }
 

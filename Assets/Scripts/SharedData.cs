@@ -106,12 +106,12 @@ public class SharedData
 					_currentPlayer.inBagGameUnitLists[2].Add(gameUnit);
 					_currentPlayer.equipGameUnit(gameUnit, 3);
 					
-					int i0 = _currentPlayer.getSkillIndexWithId("Heal0");
-					_currentPlayer.availableSkills[i0].amount = 5;
-					_currentPlayer.equipSkill(_currentPlayer.availableSkills[i0], 1);
-					int i1 = _currentPlayer.getSkillIndexWithId("Ice0");
-					_currentPlayer.availableSkills[i1].amount = 5;
-					_currentPlayer.equipSkill(_currentPlayer.availableSkills[i1], 2);
+					int healSkillIndex = _currentPlayer.getSkillIndexWithId("Heal0");
+					_currentPlayer.availableSkills[healSkillIndex].amount = 5;
+					_currentPlayer.equipSkill(_currentPlayer.availableSkills[healSkillIndex], 1);
+					int iceSkillIndex = _currentPlayer.getSkillIndexWithId("Ice0");
+					_currentPlayer.availableSkills[iceSkillIndex].amount = 5;
+					_currentPlayer.equipSkill(_currentPlayer.availableSkills[iceSkillIndex], 2);
 				}
 			} else {
 				if (currentSaveIndex < 0) {

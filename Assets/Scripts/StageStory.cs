@@ -38,11 +38,11 @@ public class StageStory : StageComponent {
 
     public List<StageScript> getWaveScripts( int index )
     {
-        foreach (var o in property.waveScripts)
+        foreach (var waveScript in property.waveScripts)
         {
-            if (o.waveIndex == index)
+            if (waveScript.waveIndex == index)
             {
-                return o.stageScripts;
+                return waveScript.stageScripts;
             }
         }
         return null;

@@ -18,26 +18,26 @@ public class WitchBossEnemyGenerator : SimpleEnemyGenerator {
 				foreach(WBESet set in wbeSets){
 					for(int i = 0 ;i<set.repeatCount; i++){
 					
-						int pIndex = UnityEngine.Random.Range(0, set.pointers.Count);
+						int fakePointerIndex = UnityEngine.Random.Range(0, set.pointers.Count);
 						enemySets.Add(new WBESet{
 						              	isFake = true,
 						              	repeatCount = 1,
 						              	enemyCount= set.fakeEnemyCount,
 						             	spawns = new List<SimpleEnemyGenerator.EnemySpawn>{
-						            		new SimpleEnemyGenerator.EnemySpawn{propability=1, pointer= set.pointers[pIndex]},
+						            		new SimpleEnemyGenerator.EnemySpawn{propability=1, pointer= set.pointers[fakePointerIndex]},
 						            	}
 						});
 						
-						int pIndex2 = -1;
+						int realPointerIndex = -1;
 						do{
-							pIndex2 = UnityEngine.Random.Range(0, set.pointers.Count);
-						}while(pIndex2==pIndex && set.pointers.Count > 1);
+							realPointerIndex = UnityEngine.Random.Range(0, set.pointers.Count);
+						}while(realPointerIndex==fakePointerIndex && set.pointers.Count > 1);
 						
 						enemySets.Add(new WBESet{
 							repeatCount = 1,
 							enemyCount= 1,
 							spawns = new List<SimpleEnemyGenerator.EnemySpawn>{
-								new SimpleEnemyGenerator.EnemySpawn{propability=1, pointer= set.pointers[pIndex2]},
+								new SimpleEnemyGenerator.EnemySpawn{propability=1, pointer= set.pointers[realPointerIndex]},
 							}
 						});
 						

@@ -28,13 +28,13 @@ public class XDFGHurricane : XangorDragonFireGenerator{
 		int fireCount=property.fireCount;
 		float interval= property.timeInterval/fireCount;
 		
-		float degreeInt=property.degreeRange/fireCount;
+		float degreeStep=property.degreeRange/fireCount;
 		float speed=property.speed;
 		XDFireDef def= property.def;
 		
 		Vector3 direction = UnityEngine.Random.insideUnitCircle.normalized;
 		int sign= UnityEngine.Random.value>0.5f?1:-1;
-		Quaternion rotation = Quaternion.Euler(0, 0, sign*degreeInt);
+		Quaternion rotation = Quaternion.Euler(0, 0, sign*degreeStep);
 		
 		for(int i = 0;i<fireCount;i++){
 			if(i!=0){

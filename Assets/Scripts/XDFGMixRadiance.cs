@@ -46,16 +46,16 @@ public class XDFGMixRadiance : XangorDragonFireGenerator{
 			//roll for speed u and def
 			int fireIndex = -1;
 			float rand= UnityEngine.Random.value;
-			float p= 0;
+			float probabilitySum= 0;
 			do{
 				fireIndex++;
-				p+=firePD[fireIndex].probability;
-			}while(p<rand && fireIndex < firePD.Count-1);
+				probabilitySum+=firePD[fireIndex].probability;
+			}while(probabilitySum<rand && fireIndex < firePD.Count-1);
 			
-			FireProperbility fireP= firePD[fireIndex];
-			float speed = fireP.speed;
+			FireProperbility chosenFire= firePD[fireIndex];
+			float speed = chosenFire.speed;
 			
-			XangorFire fire = createFire(fireP.def, enemy);
+			XangorFire fire = createFire(chosenFire.def, enemy);
 			Vector3 fromPos = offset;
 			Vector3 toPos= (Vector3)UnityEngine.Random.insideUnitCircle.normalized * magnitude + fromPos; 
 			fire.fly(fromPos, toPos, speed);

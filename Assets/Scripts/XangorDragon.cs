@@ -36,8 +36,8 @@ public class XangorDragon : StandardEnemy {
 	
 	protected void updateHPLevel(){
 		bool isChanged = false;
-		float hpR = hp/property.attribute.hp;
-		while(hpR<property.xdhpStates[hpLevel].minHpRatio){
+		float hpRatio = hp/property.attribute.hp;
+		while(hpRatio<property.xdhpStates[hpLevel].minHpRatio){
 			hpLevel++;
 			isChanged=true;
 		}
@@ -116,9 +116,9 @@ public class XangorDragon : StandardEnemy {
 		bool isValidHit = false;
 		if(typeof(XangorFireEventPoint).IsAssignableFrom(eventPoint.GetType())){
 			isValidHit=true;
-			XangorFireEventPoint p = (XangorFireEventPoint)eventPoint;
+			XangorFireEventPoint firePoint = (XangorFireEventPoint)eventPoint;
 			onRemoveEventPoint(new List<EventPoint>{eventPoint});
-			p.fire.die();
+			firePoint.fire.die();
 		}
 		
 		if(isValidHit){
@@ -130,8 +130,8 @@ public class XangorDragon : StandardEnemy {
 	protected override void onDie(){
 		base.onDie();
 		fireGenerator.stop();
-		List<XangorFire> fires_cloned = new List<XangorFire>(fires);
-		foreach(XangorFire fire in fires_cloned){
+		List<XangorFire> clonedFires = new List<XangorFire>(fires);
+		foreach(XangorFire fire in clonedFires){
 			fire.die();
 		}
 	}
