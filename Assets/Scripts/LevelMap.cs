@@ -171,7 +171,7 @@ public class LevelMap : MonoBehaviour
                 showGetSCGPPanel();
                 break;
             case "get energy btn":
-                if (player.energyGenerator.getEnergy() < 100)
+                if (player.energyGenerator.getEnergy() < EnergyGenerator.energyMax)
                 {
                     showGetEnergyPanel();
                 }
@@ -267,7 +267,7 @@ public class LevelMap : MonoBehaviour
 
         GameObject gradeObject = dialog.transform.Find("grade").gameObject;
 
-        if (status.grade == 10000)
+        if (status.grade == LevelStatus.NO_GRADE)
         {
             TK2DUtility.sharedInstance.changeSprite(gradeObject.GetComponent<tk2dSprite>(), "areamap_ui_6");
         }
@@ -359,7 +359,7 @@ public class LevelMap : MonoBehaviour
         if (enabled)
         {
             int grade = player.getLevelStatusList(SharedData.selectedZoneIndex)[index].grade;
-            string spriteName = grade == 10000 ? levelButtonEnableSpriteName : gradeSpriteNames[grade];
+            string spriteName = grade == LevelStatus.NO_GRADE ? levelButtonEnableSpriteName : gradeSpriteNames[grade];
             TK2DUtility.sharedInstance.changeSprite(s, spriteName);
         }
         else

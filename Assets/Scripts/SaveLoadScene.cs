@@ -39,7 +39,7 @@ public class SaveLoadScene : MonoBehaviour
         dialog = Dialog.create();
         dialog.transform.position = new Vector3(0, 0, -2);
 
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < SharedData.saveRecordCount; i++)
         {
             SaveRecordDialog srd;
             if (i >= saveRecordDialogs.Count)
@@ -282,7 +282,7 @@ public class SaveLoadScene : MonoBehaviour
             NavigationController.sharedInstance.pushSceneName(SharedData.getZoneSceneName());
             NavigationController.sharedInstance.pushScene("CharacterStatus");
         }
-        else if (SharedData.selectedZoneIndex > 100)
+        else if (SharedData.selectedZoneIndex > WorldMap.maxZoneIndex)
         {
             NavigationController.sharedInstance.goScene("WorldMap");
         }

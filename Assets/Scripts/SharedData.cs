@@ -169,7 +169,7 @@ public class SharedData
 	public static void releasePlayerCache()
 	{
 		Debug.Log ("releasePlayerCache");
-		for (int i = 0; i < 3; ++i) {
+		for (int i = 0; i < saveRecordCount; ++i) {
 			if (i != currentSaveIndex) {
 				players[i] = null;
 			}
