@@ -27,7 +27,7 @@ public class SaveVersionController
 	{
 		if (!SaveController.HasKey(versionKey(key)))
 		{
-			return (T)(object)null;
+			return null;
 		}
 		Type type = typeof(T);
 		int v = SaveController.GetInt(versionKey(key));
