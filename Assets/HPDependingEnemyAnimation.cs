@@ -72,9 +72,8 @@ public class HPDependingEnemyAnimation : StandardEnemyAnimation
 	protected void updateEventAnimationList()
 	{
 		List<List<EventAnimation>> animations = property.getEventAnimationList();
-		int x = animations.Count;
 		
-		for (int i = x; i <= hpStateIndex; i++) {
+		for (int i = animations.Count; i <= hpStateIndex; i++) {
 			string spriteNameSuffix = spriteNameSuffixAt(i);
 			
 			List<EventAnimation> curAnimations = new List<EventAnimation>();

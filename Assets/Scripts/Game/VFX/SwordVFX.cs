@@ -53,7 +53,7 @@ public class SwordVFX : DraggingVFX
 		{
 			if(vector.touch.fingerId == 0)
 			{
-				AudioSource gameAudioSource = (AudioSource)GameObject.Find("Main Camera").audio;
+				AudioSource gameAudioSource = GameObject.Find("Main Camera").audio;
 				gameAudioSource.PlayOneShot(audioClip);
 				
 				createPath(vector.fromPos, vector.toPos);
