@@ -4,12 +4,12 @@ using System.Collections.Generic;
 public class TouchEventDispacher
  : MonoBehaviour
 {
-	List<GestureRecognizer> gestureRecognizerPirorityList = new List<GestureRecognizer>();
+	List<GestureRecognizer> gestureRecognizerPriorityList = new List<GestureRecognizer>();
 	Dictionary<string, GestureRecognizer> gestureRecognizers = new Dictionary<string, GestureRecognizer>();
 
 	public static int touchCountMax = 2;
 
-	List<GestureRecognizer> recogizedGestures = new List<GestureRecognizer>(touchCountMax);
+	List<GestureRecognizer> recognizedGestures = new List<GestureRecognizer>(touchCountMax);
 
 	bool _isDispaching = true;
 	public bool isDispaching
@@ -60,7 +60,7 @@ public class TouchEventDispacher
 
 		for(int i = 0; i < touchCountMax; i++)
 		{
-			recogizedGestures.Add(null);
+			recognizedGestures.Add(null);
 		}
 	}
 	// Update is called once per frame
@@ -89,7 +89,7 @@ public class TouchEventDispacher
 		addGestureRecognizer(name, gestureRecognizer,-1);
 	}
 
-	public void addGestureRecognizer(string name, GestureRecognizer gestureRecognizer, int piority)
+	public void addGestureRecognizer(string name, GestureRecognizer gestureRecognizer, int priority)
 	{
 		if(gestureRecognizers.ContainsKey(name))
 		{
@@ -98,14 +98,14 @@ public class TouchEventDispacher
 		gestureRecognizers.Add(name,gestureRecognizer);
 
 
-		if( piority >= 0
-			&& piority < gestureRecognizerPirorityList.Count)
+		if( priority >= 0
+			&& priority < gestureRecognizerPriorityList.Count)
 		{
-			gestureRecognizerPirorityList.Insert(piority, gestureRecognizer);
+			gestureRecognizerPriorityList.Insert(priority, gestureRecognizer);
 		}
 		else
 		{
-			gestureRecognizerPirorityList.Add(gestureRecognizer);
+			gestureRecognizerPriorityList.Add(gestureRecognizer);
 		}
 
 		gestureRecognizer.onRecognizingStopped += onRecognizingStopped;
@@ -138,38 +138,38 @@ public class TouchEventDispacher
 
 		gr.stopRecognizing();
 		gestureRecognizers.Remove(name);
-		gestureRecognizerPirorityList.Remove(gr);
+		gestureRecognizerPriorityList.Remove(gr);
 
-		for(int i = 0; i < recogizedGestures.Count; i++)
+		for(int i = 0; i < recognizedGestures.Count; i++)
 		{
-			if(recogizedGestures[i] == gr)
+			if(recognizedGestures[i] == gr)
 			{
-				recogizedGestures[i] = null;
+				recognizedGestures[i] = null;
 			}
 		}
 	}
 	
 	public void removeAllGestureRecognizers()
 	{
-		foreach(GestureRecognizer gr in gestureRecognizerPirorityList)
+		foreach(GestureRecognizer gr in gestureRecognizerPriorityList)
 		{
 			gr.stopRecognizing();
 		}
 
 		gestureRecognizers.Clear();
-		gestureRecognizerPirorityList.Clear();
+		gestureRecognizerPriorityList.Clear();
 
 
-		for(int i = 0; i < recogizedGestures.Count; i++)
+		for(int i = 0; i < recognizedGestures.Count; i++)
 		{
-			recogizedGestures[i] = null;
+			recognizedGestures[i] = null;
 		}
 
 	}
 
 	public void cancelRecognizingWithFingerId(int fingerId)
 	{
-		foreach(GestureRecognizer gr in gestureRecognizerPirorityList)
+		foreach(GestureRecognizer gr in gestureRecognizerPriorityList)
 		{
 			gr.cancelRecognizing(fingerId);
 		}
@@ -185,7 +185,7 @@ public class TouchEventDispacher
 
 	public void onRecognizingStopped(GestureRecognizer gestureRecognizer, int fingerId)
 	{
-		recogizedGestures[fingerId] = null;
+		recognizedGestures[fingerId] = null;
 	}
 
 	void dispachTouchEvent(List<TouchEvent> touches)
@@ -203,7 +203,7 @@ public class TouchEventDispacher
 				continue;
 			}
 
-			GestureRecognizer alreadyRecognized = recogizedGestures[fingerId];
+			GestureRecognizer alreadyRecognized = recognizedGestures[fingerId];
 
 			GestureRecognizer lastRecognized = null;
 
@@ -212,17 +212,17 @@ public class TouchEventDispacher
 
 				lastRecognized = alreadyRecognized;
 
-				recogizedGestures[fingerId] = null;
+				recognizedGestures[fingerId] = null;
 				alreadyRecognized = null;
 			}
 
 			if(alreadyRecognized == null)
 			{
-				foreach(GestureRecognizer gr in gestureRecognizerPirorityList)
+				foreach(GestureRecognizer gr in gestureRecognizerPriorityList)
 				{
 					if(gr != lastRecognized && gr.recognize(touch))
 					{
-						recogizedGestures[fingerId] = gr;
+						recognizedGestures[fingerId] = gr;
 						alreadyRecognized = gr;
 						break;
 
@@ -231,7 +231,7 @@ public class TouchEventDispacher
 				if(alreadyRecognized != null)
 				{
 
-					foreach(GestureRecognizer gr in gestureRecognizerPirorityList)
+					foreach(GestureRecognizer gr in gestureRecognizerPriorityList)
 					{
 						if(gr != alreadyRecognized)
 						{

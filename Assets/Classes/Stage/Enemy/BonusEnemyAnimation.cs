@@ -71,7 +71,7 @@ public class BonusEnemyAnimation : EnemyAnimation
 		
 		switch (eventName) {
 		case "showUp": StartCoroutine("showUpAnimation"); break;
-		case "warn": warnAniamtion(); break;
+		case "warn": warnAnimation(); break;
 		case "die": dieAnimation(); break;
 		}
 	}
@@ -89,7 +89,7 @@ public class BonusEnemyAnimation : EnemyAnimation
 		iTween.MoveBy(sprite.gameObject, iTween.Hash("y", -0.1f, "easetype", iTween.EaseType.easeInQuad, "time", halfTime));
 	}
 	
-	public void warnAniamtion()
+	public void warnAnimation()
 	{
 		float frameTime = dieAnimationDuration;
 		

@@ -11,11 +11,11 @@ public class AttackEvent : EventPointTriggerrer
 	
 	protected bool hitEnemy = false;
 		
-	public AttackEvent (Behaviour sender, HitTestObject3D hto, float damge)
+	public AttackEvent (Behaviour sender, HitTestObject3D hto, float damage)
 	{
 		this.sender = sender;
 		this.hto = hto;
-		this.damage = damge;
+		this.damage = damage;
 	}
 	
 	#region EventPointTriggerrer Delegate	

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class BeingAttackedEvent 
 {
-	public const float blockPropabilityMax = 0.4f;
+	public const float blockProbabilityMax = 0.4f;
 	
 	public const float defenseToReachHalfOfBPMax = 30;
 	
