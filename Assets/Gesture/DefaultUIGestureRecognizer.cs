@@ -14,7 +14,7 @@ public class DefaultUIGestureRecognizer : TappingGestureRecognizer
 		{
 			if(_sharedInstance == null)
 			{
-				_sharedInstance = new DefaultUIGestureRecognizer(40);
+				_sharedInstance = new DefaultUIGestureRecognizer(suggestedThreshold);
 				TouchEventDispacher.sharedInstance.addGestureRecognizer("DefaultUI",_sharedInstance,0);
 			}
 			return _sharedInstance;
